@@ -31,6 +31,7 @@ public class BonusSpawner : MonoBehaviour
             return null;
         }
 
+        bonusPack.Clear();
         totalDropChance = 0;
         foreach (BonusPrefab bp in bonusPrefabs)
         {
@@ -55,7 +56,6 @@ public class BonusSpawner : MonoBehaviour
             }
         }
 
-        // bonusPack is never cleared, so repeated calls keep adding to the same list.
         return bonusPack;
     }
 }

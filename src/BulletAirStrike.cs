@@ -85,14 +85,12 @@ public class BulletAirStrike : Bullet
                 if (Physics.Raycast(upperPointTransform.position, upperPointTransform.forward, out rcHit, 100f, layerMask))
                 {
                     hitEffectPrefab.Spawn(rcHit.point, hitTransform.rotation);
-                    fakeBullet.Spawn(upperPointTransform.position, upperPointTransform.rotation);
-                    fakeBullet.GetComponent<FakeFastBullet>().SetDistance(Vector3.Distance(rcHit.point, upperPointTransform.position));
+                    fakeBullet.Spawn(upperPointTransform.position, upperPointTransform.rotation).GetComponent<FakeFastBullet>().SetDistance(Vector3.Distance(rcHit.point, upperPointTransform.position));
                 }
                 else if (NavMesh.SamplePosition(hitPoint, out nmHit, 1f, NavMesh.AllAreas))
                 {
                     hitEffectPrefab.Spawn(nmHit.position, hitTransform.rotation);
-                    fakeBullet.Spawn(upperPointTransform.position, upperPointTransform.rotation);
-                    fakeBullet.GetComponent<FakeFastBullet>().SetDistance(Vector3.Distance(nmHit.position, upperPointTransform.position));
+                    fakeBullet.Spawn(upperPointTransform.position, upperPointTransform.rotation).GetComponent<FakeFastBullet>().SetDistance(Vector3.Distance(nmHit.position, upperPointTransform.position));
                 }
                 timeBetweenHitEffects = 0f;
             }

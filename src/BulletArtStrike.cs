@@ -68,8 +68,7 @@ public class BulletArtStrike : Bullet
             explosionPos = rcHit.point;
 
             hitEffectPrefab.Spawn(rcHit.point, Quaternion.identity);
-            fakeBullet.Spawn(upperPoint, Quaternion.Euler(90f, 0f, 0f));
-            fakeBullet.GetComponent<FakeFastBullet>().SetDistance(20f);
+            fakeBullet.Spawn(upperPoint, Quaternion.Euler(90f, 0f, 0f)).GetComponent<FakeFastBullet>().SetDistance(20f);
         }
         else if (NavMesh.SamplePosition(explosionPos, out nmHit, 1f, NavMesh.AllAreas))
         {
@@ -77,8 +76,7 @@ public class BulletArtStrike : Bullet
             upperPoint = new Vector3(explosionPos.x, explosionPos.y + 20f, explosionPos.z);
 
             hitEffectPrefab.Spawn(explosionPos, Quaternion.identity);
-            fakeBullet.Spawn(upperPoint, Quaternion.Euler(90f, 0f, 0f));
-            fakeBullet.GetComponent<FakeFastBullet>().SetDistance(20f);
+            fakeBullet.Spawn(upperPoint, Quaternion.Euler(90f, 0f, 0f)).GetComponent<FakeFastBullet>().SetDistance(20f);
         }
 
         colliders = null;

@@ -94,8 +94,7 @@ public class BulletMortar : Bullet
 
         if (fakeBullet != null)
         {
-            fakeBullet.Spawn(explosionPos + new Vector3(0, 20, 0), Quaternion.Euler(90, 0, 0));
-            fakeBullet.GetComponent<FakeFastBullet>().SetDistance(20);
+            fakeBullet.Spawn(explosionPos + new Vector3(0, 20, 0), Quaternion.Euler(90, 0, 0)).GetComponent<FakeFastBullet>().SetDistance(20);
         }
 
         hitEffectPrefab.Spawn(explosionPos, Quaternion.identity);

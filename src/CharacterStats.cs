@@ -562,9 +562,11 @@ public class CharacterStats : MonoBehaviour
         // Pass info to ScoreCounter
         if (isPlayer)
         {
+            if (NetworkMsgVisualizer.instance != null)
+                NetworkMsgVisualizer.ShowKillMessage(lastHitterId, myPlayerId, localControl ? KillMessage.KillMessageType.MeFragged : lastHitterId == PlayerSpawner.PlayerId ? KillMessage.KillMessageType.MyFrag : KillMessage.KillMessageType.Regular);
             if (localControl)
             {
-                if (networkAgent != null)
+                if (networkAgent != null && OnPlayerDestroyed != null)
                 {
                     OnPlayerDestroyed();
                 }

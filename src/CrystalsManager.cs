@@ -151,7 +151,7 @@ public class CrystalsManager : MonoBehaviour
         tempStr = Assets.Scripts.Common.B64X.Encrypt(MakeString(_count), expPswd + MenuManager.EndState);
         PlayerPrefs.SetString(ppEKey, tempStr);
         PlayerPrefs.Save();
-        ExperienceVisualizer.UpdateExperienceVisualisation(experienceCount, _localData);
+        ExperienceVisualizer.UpdateExperienceVisualisation(_count, _localData);
     }
 
     public static CrystalsManager instance
@@ -206,7 +206,6 @@ public class CrystalsManager : MonoBehaviour
         catch (System.Exception)
         {
             data = 0;
-            throw;
         }
 
         Debug.Log("PGS loaded level data loadedLevelProp: " + data);

@@ -32,12 +32,16 @@ public class DailyBonusManager : MonoBehaviour {
     void Start () {
         int lastLunched = 0;
         int thisLaunch = 0;
+        // The launch day: NTP time on the phone; the device clock otherwise or when NTP gives 0.
+        double now = Application.platform == RuntimePlatform.Android ? NtpTime() : 0;
+        if (now == 0) now = LocalTime() * 1000;
+        PlayerPrefs.SetString(thisLaunchedDayKey, B64X.Encrypt(((int)ConvertMillisecondsToDays(now)).ToString(), dateFormat));
         string lastLaunchedDayStr = PlayerPrefs.GetString(lastLaunchedDayKey, null);
         string thisLaunchedDayStr = PlayerPrefs.GetString(thisLaunchedDayKey, null);
         string lastLaunchedDecodedStr = null;
         string thisLaunchedDecodedStr = null;
 
-        // A missing value counts as day 0, so on a first run both are 0 and no bonus is shown.
+        // A missing value counts as day 0, so the first launch day offers the first bonus.
         if (string.IsNullOrEmpty(lastLaunchedDayStr))
         {
             lastLunched = 0;

@@ -7,8 +7,8 @@ public class DisableLaserSights : MonoBehaviour
 
 	public void DisableLS() {
         // The true argument also finds sights on inactive children.
-        LaserSightScript[] lss = GetComponentsInChildren<LaserSightScript>(true);
-		foreach (LaserSightScript ls in lss) {
+        LaserSight[] lss = GetComponentsInChildren<LaserSight>(true);
+		foreach (LaserSight ls in lss) {
 			ls.enabled = false;
 			lr = ls.GetComponent<LineRenderer> ();
 			if (lr != null) {

@@ -51,7 +51,7 @@ public class EquipmentSetManager : MonoBehaviour {
 			activeEnergyWeaponId= PlayerPrefs.GetInt(ArmoryManager.energyWeaponKey, 30);
 			activeMeleeWeaponId= PlayerPrefs.GetInt(ArmoryManager.meleeWeaponKey, 0);
 			activeSupportDroneId= PlayerPrefs.GetInt(ArmoryManager.droneKey, 0);
-			activePlayerModelId= PlayerPrefs.GetInt(ArmoryManager.playerKey, 0);
+			activePlayerModelId= PlayerPrefs.GetInt(ArmoryManager.playerKey, 6);
 			activePlayerMaterial = PlayerPrefs.GetInt(ArmoryManager.matSetKey, 0);
 			activePlayerPerkId= PlayerPrefs.GetInt(ArmoryManager.perkKey, 0);
 			
@@ -136,7 +136,7 @@ public class EquipmentSetManager : MonoBehaviour {
 		activeEnergyWeaponId= PlayerPrefs.GetInt(ArmoryManager.energyWeaponKey+ setNumString, 30);
 		activeMeleeWeaponId= PlayerPrefs.GetInt(ArmoryManager.meleeWeaponKey+ setNumString, 0);
 		activeSupportDroneId= PlayerPrefs.GetInt(ArmoryManager.droneKey+ setNumString, 0);
-		activePlayerModelId= PlayerPrefs.GetInt(ArmoryManager.playerKey+ setNumString, 0);
+		activePlayerModelId= PlayerPrefs.GetInt(ArmoryManager.playerKey+ setNumString, 6);
 		activePlayerMaterial = PlayerPrefs.GetInt(ArmoryManager.matSetKey+ setNumString, 0);
 		activePlayerPerkId= PlayerPrefs.GetInt(ArmoryManager.perkKey+ setNumString, 0);
 

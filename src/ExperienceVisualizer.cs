@@ -394,9 +394,10 @@ public class ExperienceVisualizer : MonoBehaviour
        
     }
  
-    private void Disable()
+    private void OnDisable()
     {
         if (expEffectCoroutine != null) { StopAllCoroutines(); }
+        effectCorRunning = false;
     }
 
     //Static methods

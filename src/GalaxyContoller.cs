@@ -74,7 +74,7 @@ public class LevelsPVEStatsContainer
 {
 	
 	[XmlArray("LevelsPVE"),XmlArrayItem("LevelPVE")]
-	public List<LevelsPVEStats> LevelsPVEStatsList = new List<LevelsPVEStats>();
+	public List<SceneStats> LevelsPVEStatsList = new List<SceneStats>();
 	public static LevelsPVEStatsContainer Load(string path)
 	{
 		// Same loading rules as CybersphereStatsContainer.Load: a missing resource throws at
@@ -91,7 +91,7 @@ public class LevelsPVEStatsContainer
 	}
 }
 
-public class LevelsPVEStats
+public class SceneStats
 {
 	/// <summary>
 	/// An attribute on each LevelPVE element, not a child element, and must parse as an int or

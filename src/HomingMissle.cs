@@ -150,7 +150,7 @@ public class HomingMissle : MonoBehaviour {
                     // A hit on a collider tagged ForceField deals no damage even if its root has
                     // stats.
                     if (characterStats != null && hit.GetComponent<Collider>().tag != "ForceField") {
-                        characterStats.TakeDamage(damage * damageRate, transform.position);
+                        characterStats.TakeDamage(damage * damageRate, transform.position, Bullet.BulletType.Explosive, 777);
                     }
                     hitcount += 1;
                 }

@@ -50,7 +50,7 @@ public class LaserBeam : MonoBehaviour
                     hitEffect.Spawn(rcHit.point, rotation);
                     CharacterStats characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
                     if (characterStats != null && rcHit.collider.transform.tag != "ForceField") {
-                        characterStats.TakeDamage(damage, rcHit.point);
+                        characterStats.TakeDamage(damage, rcHit.point, Bullet.BulletType.Laser, 777);
                     }
                     // Lasers can also shoot down homing missiles by damaging them.
                     HomingMissle homingMissle = rcHit.collider.transform.root.GetComponent<HomingMissle>();

@@ -74,7 +74,7 @@ public class Lightning : MonoBehaviour {
                 hitEffectPrefab.Spawn(center + offset, rotation);
                 CharacterStats characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
                 if (characterStats != null && rcHit.collider.transform.tag != "ForceField") {
-                    characterStats.TakeDamage(damage, rcHit.point);
+                    characterStats.TakeDamage(damage, rcHit.point, Bullet.BulletType.Energy, 777);
                 }
             }
             else

@@ -211,12 +211,12 @@ public class MaterialManager : MonoBehaviour
             renderingObjectsStatic.Add(ro);
         }
 
-        LaserSightScript[] lineLasers = tr.GetComponentsInChildren<LaserSightScript>(true);
+        LaserSight[] lineLasers = tr.GetComponentsInChildren<LaserSight>(true);
         for (int j = 0; j < lineLasers.Length; j++)
         {
             matcount++;
             RenderingObject ro = ScriptableObject.CreateInstance<RenderingObject>();
-            // Expects a LineRenderer beside each LaserSightScript; the object wraps that renderer.
+            // Expects a LineRenderer beside each LaserSight; the object wraps that renderer.
             ro.Initialize(lineLasers[j].GetComponent<LineRenderer>(), null, colorId, RendererType.Line);
             renderingObjectsStatic.Add(ro);
         }

@@ -14,6 +14,11 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 
+	// Model indexes in models[] and drone tiers, which are also the numbers of their unlock keys
+	// (ArmoryManager.plUnl / drUnl + id). The start model is 6, the start drone 0.
+	public enum PlayerPawn {PlayerKing2 = 1, PlayerTank2 = 7}
+	public enum DroneType {DroneTank2 = 1}
+
 	public delegate void PlayerSpawnedCam(Transform player,ulong ownerId);
 	public static event PlayerSpawnedCam OnPlayerSpawnedCam;
 

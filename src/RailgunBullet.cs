@@ -85,7 +85,7 @@ public class RailgunBullet : MonoBehaviour
                 characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
             } catch{}
             if (characterStats != null) {
-                characterStats.TakeDamage(damage, hitPosition);
+                characterStats.TakeDamage(damage, hitPosition, Bullet.BulletType.Laser, 777);
             }
             yield return 0;
             i++;

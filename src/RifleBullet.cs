@@ -104,7 +104,7 @@ public class RifleBullet : MonoBehaviour {
 			{
 				// если попали в форс-щит, то урон не наносим
 				if (hit.collider.transform.tag != "ForceField") {
-					stats.TakeDamage (damage, hit.point);
+					stats.TakeDamage (damage, hit.point, Bullet.BulletType.Ballistic, 777);
 				}
 			}
 

@@ -132,7 +132,7 @@ public class Rocket : MonoBehaviour {
 						CharacterStats stats2 = closeCollider.transform.root.GetComponent<CharacterStats>();
 						if (stats2 != null)
 						{
-							stats2.TakeDamage (damage * adjustedDamage, hit.point);
+							stats2.TakeDamage (damage * adjustedDamage, hit.point, Bullet.BulletType.Explosive, 777);
 						}
 					}
 				}

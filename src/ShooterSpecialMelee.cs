@@ -81,8 +81,8 @@ public class ShooterSpecialMelee : ShooterSpecial
             return false;
         }
 
-        // Respawns the weapon when a different id is passed, or when none has been spawned yet. In
-        // that case a missing id of -1 reaches SetBullet and indexes shootersMelee with -1.
+        // Respawns the weapon when a different id is passed, or when none has been spawned yet, then
+        // with the first weapon for a missing id of -1.
         if (_weaponId > -1 && _weaponId != activeWeaponId || meleeWeaponModelGo == null) //if selected another melee weapon
         {
             SetBullet(_weaponId); //set new weapon
@@ -124,7 +124,7 @@ public class ShooterSpecialMelee : ShooterSpecial
             meleeWeaponConnectionPoint = weaponManager.gunSocket;
         }
 
-        activeWeaponId = _weaponId; //look up if there is weapon with such id
+        activeWeaponId = Mathf.Max(_weaponId, 0); //look up if there is weapon with such id
 
         shooterMelee = shootersMelee[activeWeaponId].Spawn(transform);
         meleeWeaponModelGo = shooterMelee.meleeWeaponModel;

@@ -97,7 +97,7 @@ public class SlowBullet : MonoBehaviour {
 				{
 					// если попали в форс-щит, то урон не наносим
 					if (other.transform.tag != "ForceField") {
-						stats.TakeDamage (damage, transform.position);
+						stats.TakeDamage (damage, transform.position, Bullet.BulletType.Energy, 777);
 					}
 
 				}

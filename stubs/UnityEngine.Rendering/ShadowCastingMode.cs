@@ -1,0 +1,9 @@
+// Stands in for UnityEngine.Rendering.ShadowCastingMode.
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode
+    {
+        Off = 0,
+        On = 1
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.AudioClip.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.AudioListener.
+namespace UnityEngine
+{
+    public class AudioListener : Behaviour
+    {
+    }
+}

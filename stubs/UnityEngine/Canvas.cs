@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.Canvas.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+    }
+}

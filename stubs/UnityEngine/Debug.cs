@@ -1,0 +1,12 @@
+// Stands in for UnityEngine.Debug: log lines go to standard output, errors to standard error.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) { Console.WriteLine(message); }
+        public static void LogError(object message) { Console.Error.WriteLine(message); }
+        internal static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.SkinnedMeshRenderer.
+namespace UnityEngine
+{
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+}

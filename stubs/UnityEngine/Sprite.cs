@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.Sprite.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+    }
+}

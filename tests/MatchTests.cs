@@ -1,0 +1,490 @@
+using System.Linq;
+using BeardedManStudios.Network;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static MatchSetup;
+
+// Jobs 9, 10, 11, 14, 15 and 16: the level "level3" as its scene holds it: the spawner with the tank
+// and a PVE director (one respawn), the spawn point, the camera, the HUD screens under the
+// GameManager, the crystals and rank; each test adds its enemies, bases and drones.
+public class MatchTests
+{
+    GameObject directorPrefab;
+    PlayerSpawner spawner;
+    GameManager game;
+    CameraFollow cameraFollow;
+    Text waveText, respawnsText, rewardText, unlockText;
+    GameObject winnerPanel, looserPanel, restartButton;
+    UIScreen hud, respawnScreen, gameOverScreen, missionScreen;
+
+    public MatchTests()
+    {
+        Networking.Disconnect();
+        Host.Reset();
+        directorPrefab = Host.Prefab("DirectorPVE");
+        directorPrefab.tag = "Director";
+        directorPrefab.AddComponent<Director>().respawnCount = 1;
+        GameObject tank = Tank();
+        Host.RegisterScene("level3", () => Level(tank));
+    }
+
+    void Level(GameObject tank)
+    {
+        new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
+        new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
+        new GameObject("PlayerSpawnPosPVE").transform.position = new Vector3(10f, 0f, 5f);
+        spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
+        spawner.directorPVE = directorPrefab;
+        spawner.models = new[] { tank };
+        spawner.playerModel = 1;
+        GameObject cam = new GameObject("Main Camera");
+        cam.AddComponent<Camera>();
+        Add<AudioListener>(cam, "Listener");
+        cameraFollow = cam.AddComponent<CameraFollow>();
+
+        GameObject hudGo = new GameObject("HUD");
+        hudGo.SetActive(false);
+        game = hudGo.AddComponent<GameManager>();
+        GameObject flash = Child(hudGo, "ScreenFlash");
+        flash.AddComponent<Image>();
+        game.screenFlash = flash.AddComponent<ScreenFlash>();
+        game.waveNumText = waveText = Add<Text>(hudGo, "WaveNum");
+        game.unlockBonus = 50;
+        UIScreenGame gameScreen = Screen<UIScreenGame>(hudGo, UIScreen.UIScreenType.GameUI);
+        gameScreen.gameAdditionalUI = Child(gameScreen.gameObject, "Additional");
+        gameScreen.HealthBarsCanvas = Add<Canvas>(gameScreen.gameObject, "HealthBars");
+        hud = gameScreen;
+        UIScreenRespawn respawn = Screen<UIScreenRespawn>(hudGo, UIScreen.UIScreenType.GameRespawnUI);
+        respawn.respawnsLeftCount = respawnsText = Add<Text>(respawn.gameObject, "RespawnsLeft");
+        respawnScreen = respawn;
+        UIScreenGameOver over = Screen<UIScreenGameOver>(hudGo, UIScreen.UIScreenType.GameOverUI);
+        over.winnerPanel = winnerPanel = Child(over.gameObject, "Winner");
+        over.looserPanel = looserPanel = Child(over.gameObject, "Looser");
+        over.restartButton = restartButton = Child(over.gameObject, "Restart");
+        over.rewardGroup = Child(over.gameObject, "Reward");
+        over.rewardText = rewardText = Add<Text>(over.rewardGroup, "RewardText");
+        gameOverScreen = over;
+        UIScreenMissionComplete mission = Screen<UIScreenMissionComplete>(hudGo, UIScreen.UIScreenType.GameMissionCompleteUI);
+        mission.unlockBonusText = unlockText = Add<Text>(mission.gameObject, "UnlockBonus");
+        missionScreen = mission;
+        Screen<UIScreenPause>(hudGo, UIScreen.UIScreenType.GamePauseUI);
+        hudGo.SetActive(true);
+    }
+
+    void Play()
+    {
+        PlayerPrefs.SetString("GameMode", "single");
+        SceneManager.LoadScene("level3");
+        Host.Frames(3);
+    }
+
+    static GameObject Spawn(GameObject prefab, Vector3 position)
+    {
+        return Object.Instantiate(prefab, position, Quaternion.identity);
+    }
+
+    static void Kill(GameObject unit, ulong killerId = 0)
+    {
+        unit.GetComponent<CharacterStats>().TakeDamage(10000f, unit.transform.position, Bullet.BulletType.Ballistic, killerId);
+    }
+
+    static float Health(GameObject unit)
+    {
+        return unit.GetComponent<CharacterStats>().currentHealth;
+    }
+
+    static int Count(string name)
+    {
+        return CharacterStats.searhableCharacters.Count(sc => sc.scTransform.name == name);
+    }
+
+    // An enemy whose wreck always drops one health bonus.
+    static GameObject Enemy(float health = 50f)
+    {
+        GameObject enemy = Character("Enemy", 1, health, 2);
+        GameObject bonus = Host.Prefab("Bonus");
+        bonus.AddComponent<Rigidbody>().isKinematic = true;
+        bonus.AddComponent<SphereCollider>().isTrigger = true;
+        bonus.AddComponent<Bonus>().bonus_type = Bonus.Bonus_type.health;
+        GameObject wreck = Host.Prefab("Wreck");
+        wreck.AddComponent<Rigidbody>().isKinematic = true;
+        BonusSpawner drops = wreck.AddComponent<BonusSpawner>();
+        drops.overallDropChance = 100f;
+        drops.bonusDropCount = 1;
+        drops.bonusPrefabs.Add(new BonusPrefab { bp = bonus, dropChance = 1 });
+        enemy.GetComponent<CharacterStats>().deadBodyPrefab = wreck;
+        return enemy;
+    }
+
+    static GameObject Drone(ulong team, Vector3 position, bool protector = false)
+    {
+        GameObject prefab = Character("Drone", team, 50f);
+        Ai ai = prefab.AddComponent<Ai>();
+        ai.scanRadius = 20f;
+        ai.shootRadius = 15f;
+        ai.rotationSpeed = 200f;
+        ai.Protector = protector;
+        if (protector)
+            prefab.AddComponent<NavMeshAgent>();
+        return Spawn(prefab, position);
+    }
+
+    // ---- Job 9: level select and match start ----
+
+    [Fact]
+    public void LevelButtonStartsTheLevelWithItsDirectorThePlayerAtTheSpawnPointAndTheHud()
+    {
+        new GameObject("Menu").AddComponent<UIManager>().GameMode = "single";
+        GameObject list = new GameObject("LevelsList");
+        list.SetActive(false);
+        list.AddComponent<CanvasGroup>();
+        UIScreenLevelsList levels = list.AddComponent<UIScreenLevelsList>();
+        GameObject single = levels.singleplayerModeBannerPanel = Child(list, "Single");
+        GameObject coop = levels.multiplayerModeCoopBannerPanel = Child(list, "Coop");
+        levels.multiplayerModeDmBannerPanel = Child(list, "Dm");
+        levels.multiplayerModeAssaultBannerPanel = Child(list, "Assault");
+        LevelButton level = Add<LevelButton>(list, "Level3");
+        level.sceneName = "level3";
+
+        levels.ActivateScreen();
+        Assert.True(single.activeSelf);
+        Assert.False(coop.activeSelf);
+
+        level.GetComponent<Button>().onClick.Invoke();
+        Host.Frames(3);
+
+        Assert.Equal("level3", SceneManager.GetActiveScene().name);
+        Assert.Equal("single", spawner.GameMode);
+        Assert.Equal("level3", PlayerPrefs.GetString("Selected_scene"));
+        Assert.NotNull(ObjectFinder.GetDirector());
+        Assert.Equal("Player_0", spawner.OwnerPlayer.name);
+        Assert.Equal(new Vector3(10f, 0f, 5f), spawner.OwnerPlayer.transform.position);
+        Assert.False(spawner.OwnerPlayer.GetComponent<Ai>().enabled);
+        Assert.True(hud.ScreenActivated);
+    }
+
+    // ---- Job 10: enemy waves ----
+
+    [Fact]
+    public void EnemyBaseSendsWavesWithinItsPowerAndRaisesItsTierAsItsHealthFalls()
+    {
+        Play();
+        Add<Slider>(new GameObject("EnemyBaseHealthSlider"), "Slider").transform.parent.gameObject.AddComponent<HealthSlider>();
+        GameObject baseGo = new GameObject("EnemyBase");
+        baseGo.SetActive(false);
+        baseGo.AddComponent<SphereCollider>().radius = 3f;
+        CharacterStats stats = baseGo.AddComponent<CharacterStats>();
+        stats.maxHealth = 1000f;
+        stats.power = 3;
+        NetworkAgent agent = baseGo.AddComponent<NetworkAgent>();
+        agent.playerId = agent.teamId = 777;
+        baseGo.AddComponent<ComponentFinder>().battlePlatform = baseGo.transform;
+        BaseSpawner spawning = baseGo.AddComponent<BaseSpawner>();
+        spawning.respawnPositions = new[] { Child(baseGo, "Gate", new Vector3(0f, 0f, 30f)).transform };
+        spawning.startReinforcementsCooldownTime = 10f;
+        GameObject[] tiers = Enumerable.Range(1, 5).Select(t => Character("Tier" + t, 0, 20f, 4)).ToArray();
+        spawning.actorPrefabsTier1 = new[] { tiers[0] };
+        spawning.actorPrefabsTier2 = new[] { tiers[1] };
+        spawning.actorPrefabsTier3 = new[] { tiers[2] };
+        spawning.actorPrefabsTier4 = new[] { tiers[3] };
+        spawning.actorPrefabsTier5 = new[] { tiers[4] };
+        baseGo.SetActive(true);
+
+        // Level 3 starts at tier 2 with power 14: three units of power 4; the base's own power is not counted.
+        Host.Run(6f, 0.05f);
+        Assert.Equal(3, Count("Tier2(Clone)"));
+        Assert.Equal(777ul, CharacterStats.searhableCharacters.First(sc => sc.scTransform.name == "Tier2(Clone)").scTeamId);
+
+        // Below 30% health the base jumps to tier 5 and power (2 + 1) * 15 = 45 for all its units.
+        stats.TakeDamage(stats.maxHealth * 0.8f, baseGo.transform.position, Bullet.BulletType.Ballistic, 0);
+        Host.Run(14f, 0.05f);
+        Assert.Equal(8, Count("Tier5(Clone)"));
+        Assert.Equal(3, Count("Tier2(Clone)"));
+    }
+
+    [Fact]
+    public void DirectorAnnouncesTheWavesSwitchesTheMotherballsClearsThePoolsAndWins()
+    {
+        Director waves = directorPrefab.GetComponent<Director>();
+        waves.maxWaveNum = 2;
+        waves.waveAnnounceTime = 1f;
+        waves.waveTime = 2f;
+        waves.wavePauseTime = 2f;
+        Play();
+        GameObject mother = new GameObject("Motherball");
+        mother.SetActive(false);
+        Child(mother, "BarrelEnd");
+        Child(mother, "SpownPoint", new Vector3(0f, 0f, 3f));
+        SpownerMotherball motherball = mother.AddComponent<SpownerMotherball>();
+        motherball.enemyPrefab = Character("Crawler", 777, 10f);
+        motherball.flashPrefab = Host.Prefab("Flash");
+        motherball.startSpownResource = 100;
+        motherball.spownRate = 60f;
+        mother.SetActive(true);
+        Assert.Equal("1/2", waveText.text);
+
+        Host.Run(3.5f, 0.05f);
+        int spawned = Count("Crawler(Clone)");
+        Assert.True(spawned >= 3);
+        GameObject killed = CharacterStats.searhableCharacters.First(sc => sc.scTransform.name == "Crawler(Clone)").gameObject;
+        Kill(killed);
+        Host.Run(1.5f, 0.05f);
+        Assert.Equal(spawned - 1, Count("Crawler(Clone)"));
+        Assert.Equal("2/2", waveText.text);
+        Assert.True(killed == null);
+
+        Host.Run(2f, 0.05f);
+        Assert.True(Count("Crawler(Clone)") > spawned - 1);
+        Host.Run(4f, 0.05f);
+        Assert.True(missionScreen.ScreenActivated);
+        Assert.Equal("50", unlockText.text);
+        Assert.Equal(50, CrystalsManager.GetCrystalsCount());
+    }
+
+    [Fact]
+    public void LevelsPastTheDataTakeTheLastLevelsStats()
+    {
+        Assert.Equal(14, GameDataContainer.GetSceneStats(3).StartEnemyPower);
+        Assert.Equal(24, GameDataContainer.GetSceneStats(12).StartEnemyPower);
+        Assert.Equal(4, GameDataContainer.GetSceneStats(12).StartEnemyTier);
+    }
+
+    // ---- Job 11: AI ----
+
+    [Fact]
+    public void DroneAimsAtTheNearestEnemyAndFires()
+    {
+        Play();
+        GameObject near = Spawn(Character("Near", 1, 50f), new Vector3(0f, 0f, 8f));
+        Spawn(Character("Far", 1, 50f), new Vector3(0f, 0f, -12f));
+        Spawn(Character("Ally", 0, 50f), new Vector3(3f, 0f, 0f));
+        GameObject drone = Drone(0, Vector3.zero);
+
+        Host.Run(2f);
+
+        Transform platform = drone.GetComponent<ComponentFinder>().WeaponPlatform();
+        Assert.True(Vector3.Angle(platform.forward, near.transform.position - platform.position) < 15f);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+    }
+
+    [Fact]
+    public void HackedDroneSidesWithTheHackerOnlyWhileTheHackLasts()
+    {
+        Play();
+        GameObject drone = Drone(0, Vector3.zero);
+        NetworkAgent agent = drone.GetComponent<NetworkAgent>();
+        Host.Frames(3);
+
+        drone.GetComponent<Ai>().Hack(5, 1f);
+        Assert.Equal(5ul, agent.TeamIdAi);
+        Host.Run(1.5f);
+        Assert.Equal(0ul, agent.TeamIdAi);
+    }
+
+    [Fact]
+    public void ProtectorTakesItsFormationSlotUntilTheModeButtonSendsItToAttack()
+    {
+        Play();
+        GameObject player = spawner.OwnerPlayer;
+        DroneFormationHelper formation = player.AddComponent<DroneFormationHelper>();
+        formation.formationPositions = new[] { Child(player, "Slot", new Vector3(3f, 0f, -3f)).transform };
+        player.GetComponent<ComponentFinder>().droneFormationHelper = formation;
+        GameObject buttonGo = new GameObject("DroneMode");
+        buttonGo.SetActive(false);
+        DroneModeControl mode = buttonGo.AddComponent<DroneModeControl>();
+        mode.modeImage = buttonGo.AddComponent<Image>();
+        mode.flashImage = Add<Image>(buttonGo, "Flash");
+        mode.flashImage.gameObject.AddComponent<CanvasGroup>();
+        mode.offenciveSprite = new Sprite();
+        buttonGo.SetActive(true);
+        GameObject drone = Drone(0, new Vector3(12f, 0f, 0f), true);
+        GameObject second = Drone(0, new Vector3(8f, 0f, 0f), true);
+
+        Host.Run(4f);
+        Assert.True(Vector3.Distance(drone.transform.position, new Vector3(13f, 0f, 2f)) < 0.1f);
+        Assert.True(Vector3.Distance(second.transform.position, player.transform.position) < 0.1f);
+
+        buttonGo.GetComponent<Button>().onClick.Invoke();
+
+        Assert.False(drone.GetComponent<Ai>().Protector);
+        Assert.Same(mode.offenciveSprite, mode.modeImage.sprite);
+    }
+
+    [Fact]
+    public void OlderEnemyAiChasesItsTaggedTargetAndShootsInRange()
+    {
+        GameObject target = new GameObject("Target");
+        target.tag = "Player";
+        target.AddComponent<SphereCollider>().radius = 1f;
+        target.transform.position = new Vector3(0f, 0f, 20f);
+        GameObject enemy = new GameObject("OldEnemy");
+        enemy.SetActive(false);
+        enemy.AddComponent<NavMeshAgent>();
+        GameObject platform = Child(enemy, "WeaponPlatform", new Vector3(0f, 1.5f, 0f));
+        Child(platform, "Eye");
+        GameObject shell = Host.Prefab("Shell");
+        shell.tag = "Shell";
+        Add<Shooter>(platform, "Weapon_1").bulletPrefab = shell;
+        EnemyAi ai = enemy.AddComponent<EnemyAi>();
+        ai.targetTag = "Player";
+        ai.scanRadius = 30f;
+        ai.shootRadius = 8f;
+        ai.rotationSpeed = 200f;
+        ai.angelToShoot = 10f;
+        ai.rescanCooldownTime = 1f;
+        enemy.SetActive(true);
+
+        Host.Run(5f);
+
+        Assert.True(Vector3.Distance(enemy.transform.position, target.transform.position) < 8f);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+    }
+
+    // ---- Job 14: damage, death and pickups ----
+
+    [Fact]
+    public void KillLeavesTheWreckAndDropsABonusWhosePickupHealsThePlayer()
+    {
+        Play();
+        GameObject player = spawner.OwnerPlayer;
+        GameObject enemy = Spawn(Enemy(), new Vector3(11.2f, 0f, 5f));
+        Host.Run(0.5f);
+        player.GetComponent<CharacterStats>().TakeDamage(50f, player.transform.position, Bullet.BulletType.Ballistic, 1);
+        Assert.Equal(50f, Health(player));
+
+        Kill(enemy);
+        Host.Frame();
+
+        Assert.True(enemy == null);
+        // Where the enemy died, lifted a unit by the wreck's BonusSpawner.
+        Assert.Equal(new Vector3(11.2f, 1f, 5f), GameObject.Find("Wreck(Clone)").transform.position);
+        Host.Run(1f);
+        Assert.Equal(70f, Health(player));
+        Assert.Empty(Object.FindObjectsOfType<Bonus>());
+    }
+
+    [Fact]
+    public void ArmourCutsTheDamageOfItsOwnTypeOnly()
+    {
+        GameObject unit = Spawn(Character("Unit", 1, 100f), Vector3.zero);
+        CharacterStats stats = unit.GetComponent<CharacterStats>();
+        stats.aGen = 0.1f;
+        stats.aEn = 0.4f;
+        Host.Frames(3);
+
+        stats.TakeDamage(40f, Vector3.zero, Bullet.BulletType.Energy, 0);
+        Assert.Equal(80f, stats.currentHealth, 3);
+        stats.TakeDamage(40f, Vector3.zero, Bullet.BulletType.Laser, 0);
+        Assert.Equal(44f, stats.currentHealth, 3);
+    }
+
+    [Fact]
+    public void EachKillDropsOnlyItsOwnBonuses()
+    {
+        GameObject prefab = Enemy();
+        GameObject first = Spawn(prefab, Vector3.zero);
+        GameObject second = Spawn(prefab, new Vector3(20f, 0f, 0f));
+        Host.Frames(3);
+
+        Kill(first);
+        Kill(second);
+
+        Assert.Equal(2, Object.FindObjectsOfType<Bonus>().Length);
+    }
+
+    [Fact]
+    public void PooledUnitComesBackWholeAndSearchable()
+    {
+        GameObject prefab = Character("Crawler", 1, 30f);
+        GameObject crawler = prefab.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Frames(3);
+        Kill(crawler);
+        Host.Frame();
+        Assert.False(crawler.activeSelf);
+        Assert.Equal(0, Count("Crawler(Clone)"));
+
+        Assert.Same(crawler, prefab.Spawn(Vector3.zero, Quaternion.identity));
+        Host.Frames(2);
+        Assert.Equal(1, Count("Crawler(Clone)"));
+        Assert.Equal(30f, Health(crawler));
+        crawler.GetComponent<CharacterStats>().TakeDamage(10f, Vector3.zero, Bullet.BulletType.Ballistic, 0);
+        Assert.Equal(20f, Health(crawler));
+    }
+
+    // ---- Job 15: match end and pause ----
+
+    [Fact]
+    public void PlayerDeathShowsTheRespawnsLeftThenGameOverWithTheReward()
+    {
+        Play();
+        GameObject enemy = Spawn(Enemy(), new Vector3(0f, 0f, 20f));
+        Host.Run(0.5f);
+        Kill(enemy);
+
+        Kill(spawner.OwnerPlayer, 1);
+        Host.Frame();
+        Assert.True(respawnScreen.ScreenActivated);
+        Assert.Equal("1", respawnsText.text);
+
+        spawner.PlayerSpawn();
+        Host.Frame();
+        Assert.True(hud.ScreenActivated);
+        Assert.Equal(0, ObjectFinder.GetDirector().RespawnCount);
+
+        Host.Frames(2);
+        Kill(spawner.OwnerPlayer, 1);
+        Assert.True(gameOverScreen.ScreenActivated);
+        Assert.False(game.Win);
+        Assert.True(looserPanel.activeSelf);
+        Assert.False(winnerPanel.activeSelf);
+        Assert.Equal("100", rewardText.text);
+        Assert.True(restartButton.activeSelf);
+        Assert.Equal(100, CrystalsManager.GetExperienceCount());
+    }
+
+    [Fact]
+    public void PauseSlowsTimeOnlyInAnOfflineGame()
+    {
+        Play();
+        game.ChangeMode(UIScreen.UIScreenType.GamePauseUI);
+        Assert.Equal(0.01f, Time.timeScale);
+
+        Time.timeScale = 1f;
+        game.ChangeMode(UIScreen.UIScreenType.GameUI);
+        Networking.Host();
+        game.ChangeMode(UIScreen.UIScreenType.GamePauseUI);
+        Assert.Equal(1f, Time.timeScale);
+        Networking.Disconnect();
+    }
+
+    // ---- Job 16: camera and touch controls ----
+
+    [Fact]
+    public void CameraFollowsTheTankThatTheJoystickDrivesAndItsTracksRoll()
+    {
+        SettingsManager.enableThirdPersonMode = true;
+        Play();
+        GameObject player = spawner.OwnerPlayer;
+        GameObject controls = new GameObject("Controls");
+        controls.AddComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
+        GameObject stick = Child(controls, "Joystick");
+        stick.SetActive(false);
+        stick.AddComponent<RectTransform>().position = new Vector3(200f, 200f, 0f);
+        UnityStandardAssets.CrossPlatformInput.Joystick joystick = stick.AddComponent<UnityStandardAssets.CrossPlatformInput.Joystick>();
+        joystick.backgroundTransform = Add<RectTransform>(controls, "Background");
+        stick.SetActive(true);
+        Host.Frame();
+
+        joystick.OnDrag(new PointerEventData(null) { position = new Vector2(500f, 200f) });
+        Host.Run(1f);
+
+        Assert.True(player.transform.position.x > 14f);
+        Transform view = player.GetComponent<ComponentFinder>().cameraPosThirdPerson;
+        Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) < 0.5f);
+        Assert.True(player.GetComponentInChildren<MeshRenderer>().material.mainTextureOffset.y > 1f);
+    }
+}

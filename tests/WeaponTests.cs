@@ -1,0 +1,914 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+
+// Jobs 12 (weapons), 13 (specials and fields) and 18 (looks). Units stand on layer 11 with a
+// sphere collider, as the bullets' masks expect; team 0 is the shooter's, team 1 the enemy.
+public class WeaponTests
+{
+    public WeaponTests()
+    {
+        Host.Reset();
+    }
+
+    static GameObject Unit(ulong team, Vector3 position, float health = 100f)
+    {
+        GameObject go = new GameObject("Unit" + team);
+        go.SetActive(false);
+        go.layer = 11;
+        go.transform.position = position;
+        go.AddComponent<SphereCollider>().radius = 1f;
+        go.AddComponent<CharacterStats>().maxHealth = health;
+        NetworkAgent na = go.AddComponent<NetworkAgent>();
+        na.playerId = team;
+        na.teamId = team;
+        go.AddComponent<ComponentFinder>().battlePlatform = go.transform;
+        go.SetActive(true);
+        return go;
+    }
+
+    static float Health(GameObject unit)
+    {
+        return unit.GetComponent<CharacterStats>().currentHealth;
+    }
+
+    static T Prefab<T>(float damage) where T : Bullet
+    {
+        T bullet = Host.Prefab(typeof(T).Name).AddComponent<T>();
+        bullet.damage = damage;
+        bullet.hitEffectPrefab = Host.Prefab("Hit");
+        return bullet;
+    }
+
+    // A hitscan bullet, drawn by its line.
+    static T Beam<T>(float damage, float range) where T : Bullet
+    {
+        T bullet = Prefab<T>(damage);
+        bullet.gameObject.AddComponent<LineRenderer>();
+        bullet.shootDistance = range;
+        return bullet;
+    }
+
+    // A gun on the owner, aimed along dir, fired once as a start and stop in one frame.
+    static Shooter Fire(Component bullet, GameObject owner, Vector3 dir)
+    {
+        GameObject gun = MatchSetup.Child(owner, "Gun");
+        gun.SetActive(false);
+        gun.transform.rotation = Quaternion.LookRotation(dir);
+        Shooter shooter = gun.AddComponent<Shooter>();
+        shooter.bulletPrefab = bullet.gameObject;
+        gun.SetActive(true);
+        shooter.StartFire();
+        shooter.StopFire();
+        return shooter;
+    }
+
+    // ---- Job 12: weapons ----
+
+    // The player spawned by the match: a rifle (primary), shrapnel (energy) and a laser (explosive
+    // slot), the drone of button 1 and the ability of button 2, a burst of its own laser.
+    static GameObject Match()
+    {
+        GameObject player = Host.Prefab("Tank");
+        player.layer = 11;
+        player.AddComponent<SphereCollider>().radius = 1f;
+        player.AddComponent<CharacterStats>().maxHealth = 100f;
+        player.AddComponent<NetworkAgent>();
+        player.AddComponent<ComponentFinder>().battlePlatform = player.transform;
+        WeaponManager weaponManager = player.AddComponent<WeaponManager>();
+        player.AddComponent<PerksManager>();
+        player.AddComponent<PlayerController>();
+        BulletShrapnel shrapnel = Prefab<BulletShrapnel>(10f);
+        shrapnel.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        shrapnel.bulletSpeed = 30f;
+        shrapnel.shootDistance = 30f;
+        BulletLaser laser = Beam<BulletLaser>(30f, 30f);
+        BulletRifle rifle = Beam<BulletRifle>(10f, 30f);
+        weaponManager.weapons = new Shooter[3];
+        Component[] bullets = { rifle, shrapnel, laser };
+        for (int i = 0; i < 3; i++)
+        {
+            weaponManager.weapons[i] = MatchSetup.Add<Shooter>(player, "Weapon_" + i);
+            weaponManager.weapons[i].bulletPrefab = bullets[i].gameObject;
+            weaponManager.weapons[i].cooldownTime = 0.5f;
+        }
+        GameObject special = MatchSetup.Child(player, "Special_2");
+        ShooterSpecialBullet burst = special.AddComponent<ShooterSpecialBullet>();
+        burst.startAmmo = 2;
+        burst.regularCooldownTime = 3f;
+        burst.regenCooldownTime = 10f;
+        burst.prewarmTime = 0.1f;
+        burst.shootingTime = 0.6f;
+        Shooter burstGun = MatchSetup.Add<Shooter>(special, "Gun");
+        burstGun.bulletPrefab = Beam<BulletLaser>(20f, 30f).gameObject;
+        burstGun.cooldownTime = 0.25f;
+        burstGun.specialWeapon = true;
+        GameObject drone = MatchSetup.Character("Drone", 0, 50f);
+        drone.AddComponent<Ai>();
+        Host.RegisterResource("Drone", drone);
+        GameObject droneSpecial = MatchSetup.Child(player, "Special_1");
+        MatchSetup.Child(droneSpecial, "BarrelEnd", new Vector3(0, 0, -3));
+        ShooterSpecialDrone droneLauncher = droneSpecial.AddComponent<ShooterSpecialDrone>();
+        droneLauncher.spawnPrefab = drone;
+        droneLauncher.startAmmo = 1;
+
+        new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
+        new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
+        new GameObject("PlayerSpawnPosPVE");
+        GameObject director = Host.Prefab("Director");
+        director.AddComponent<Director>();
+        GameObject spawnerGo = new GameObject("PlayerSpawner");
+        spawnerGo.SetActive(false);
+        PlayerSpawner spawner = spawnerGo.AddComponent<PlayerSpawner>();
+        spawner.forcedGameMode = "PVE";
+        spawner.directorPVE = director;
+        spawner.models = new[] { player };
+        spawner.playerModel = 1;
+        spawnerGo.SetActive(true);
+        Host.Frames(3);
+        return spawner.OwnerPlayer;
+    }
+
+    [Fact]
+    public void SlotButtonChangesTheWeaponAndFireShootsTheEnemy()
+    {
+        GameObject player = Match();
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10), 200f);
+        ButtonsListener hud = new GameObject("HUD").AddComponent<ButtonsListener>();
+        Host.Frames(3);
+
+        hud.PlayerWeaponFireAuto(true);
+        Host.Run(0.2f);
+        Assert.Equal(190f, Health(enemy), 3);
+
+        // The held fire goes on with the new gun, once per cooldown: shots at 0, 0.5 and 1 s.
+        hud.PlayerWeaponChange(3);
+        Assert.False(player.transform.Find("Weapon_0").gameObject.activeSelf);
+        Assert.True(player.transform.Find("Weapon_2").gameObject.activeSelf);
+        Host.Run(1.2f);
+        hud.PlayerWeaponFireAuto(false);
+        Host.Run(1f);
+        Assert.Equal(100f, Health(enemy), 3);
+    }
+
+    [Fact]
+    public void GunRunsOutOfAmmoUntilTheAmmoBonus()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10));
+        me.SetActive(false);
+        WeaponManager weaponManager = me.AddComponent<WeaponManager>();
+        weaponManager.weapons = new Shooter[3];
+        for (int i = 0; i < 3; i++)
+        {
+            weaponManager.weapons[i] = MatchSetup.Add<Shooter>(me, "Weapon_" + i);
+            weaponManager.weapons[i].bulletPrefab = Beam<BulletLaser>(20f, 30f).gameObject;
+            weaponManager.weapons[i].cooldownTime = 0.3f;
+        }
+        weaponManager.weapons[2].maxAmmo = 2;
+        me.SetActive(true);
+        Host.Frames(3);
+
+        weaponManager.WeaponChange((int)WeaponManager.WeaponType.Explosive);
+        weaponManager.StartFire(true);
+        Host.Run(1.5f);
+        Assert.Equal(60f, Health(enemy), 3);
+        weaponManager.RecieveAmmoBonus(WeaponManager.WeaponType.Explosive, true);
+        Host.Run(1.5f);
+        Assert.Equal(20f, Health(enemy), 3);
+    }
+
+    [Fact]
+    public void LaserFallsOffPastSixtyPercentAndRailgunPierces()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject near = Unit(1, new Vector3(0, 0, 5));
+        GameObject far = Unit(1, new Vector3(0, 0, 9));
+        Host.Frames(3);
+
+        BulletLaser laser = Beam<BulletLaser>(40f, 5f);
+        laser.reduceDamageWithDistance = true;
+        Fire(laser, me, Vector3.forward);
+        Host.Frames(2);
+        // The beam stops at the near unit's surface, 4 of its 5 units of range: (1 - 0.8) / 0.4.
+        Assert.Equal(80f, Health(near), 3);
+        Assert.Equal(100f, Health(far));
+
+        BulletRailgun railgun = Beam<BulletRailgun>(30f, 50f);
+        railgun.maxHitCount = 3;
+        Fire(railgun, me, Vector3.forward);
+        Host.Frames(4);
+        Assert.Equal(50f, Health(near), 3);
+        Assert.Equal(70f, Health(far), 3);
+    }
+
+    [Fact]
+    public void ExplosionSplashFallsOffAndSparesItsTeam()
+    {
+        GameObject ally = Unit(0, new Vector3(0, 0, 1));
+        GameObject centre = Unit(1, Vector3.zero, 200f);
+        GameObject side = Unit(1, new Vector3(2, 0, 0));
+        GameObject outside = Unit(1, new Vector3(9, 0, 0));
+        Host.Frames(3);
+
+        BulletExplosion explosion = Prefab<BulletExplosion>(100f);
+        explosion.explosionRadius = 4f;
+        explosion.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+        Host.Frames(2);
+
+        Assert.Equal(100f, Health(centre), 3);
+        Assert.Equal(50f, Health(side), 3);
+        Assert.Equal(100f, Health(outside));
+        Assert.Equal(100f, Health(ally));
+    }
+
+    [Fact]
+    public void KamikazeDestroysItsOwnUnit()
+    {
+        GameObject drone = Unit(1, Vector3.zero);
+        Host.Frames(3);
+        BulletKamikadze kamikaze = Prefab<BulletKamikadze>(0f);
+        kamikaze.Spawn(drone.transform);
+        Host.Frames(2);
+        Assert.True(drone == null);
+    }
+
+    [Fact]
+    public void HomingNapalmMissileTurnsOntoTheEnemyAndKeepsBurning()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(6, 0, 12), 500f);
+        Host.Frames(3);
+
+        BulletNapalmMissile missile = Prefab<BulletNapalmMissile>(50f);
+        missile.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        missile.bulletSpeed = 15f;
+        missile.shootDistance = 40f;
+        missile.homingSensitivity = 6f;
+        missile.explosionRadius = 3f;
+        missile.destroyWithDelay = true;
+        missile.maxBurnTime = 2f;
+        missile.burnEverySec = 0.5f;
+        Fire(missile, me, Vector3.forward);
+
+        float health = 500f;
+        for (int i = 0; i < 120 && health == 500f; i++)
+        {
+            Host.Frame();
+            health = Health(enemy);
+        }
+        Assert.True(health < 500f);
+        Host.Run(2f);
+        Assert.True(Health(enemy) < health - 20f);
+        Assert.Equal(100f, Health(me));
+    }
+
+    [Fact]
+    public void ShrapnelPassesItsTeamAndStopsAtTheEnemy()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject ally = Unit(0, new Vector3(0, 0, 4));
+        GameObject enemy = Unit(1, new Vector3(0, 0, 9));
+        GameObject behind = Unit(1, new Vector3(0, 0, 13));
+        Host.Frames(3);
+
+        BulletShrapnel shrapnel = Prefab<BulletShrapnel>(25f);
+        shrapnel.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        shrapnel.bulletSpeed = 20f;
+        shrapnel.shootDistance = 20f;
+        Fire(shrapnel, me, Vector3.forward);
+        Host.Run(1.5f);
+
+        Assert.Equal(100f, Health(ally));
+        Assert.Equal(75f, Health(enemy), 3);
+        Assert.Equal(100f, Health(behind));
+    }
+
+    [Fact]
+    public void SmartBulletTurnsOntoTheNearestEnemy()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(5, 0, 8));
+        Host.Frames(3);
+
+        BulletSmart smart = Prefab<BulletSmart>(25f);
+        smart.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        smart.bulletSpeed = 10f;
+        smart.shootDistance = 20f;
+        smart.homingSensitivity = 5f;
+        Fire(smart, me, Vector3.forward);
+        Host.Run(2f);
+        Assert.Equal(75f, Health(enemy), 3);
+    }
+
+    // The blades grow around their owner, hit each enemy that comes in once, then fold back.
+    [Fact]
+    public void BladesCutEnemiesAroundTheirOwner()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject ally = Unit(0, new Vector3(-2.5f, 0, 0));
+        GameObject enemy = Unit(1, new Vector3(2.5f, 0, 0));
+        GameObject holder = MatchSetup.Child(me, "WeaponPlatform");
+        GameObject blades = MatchSetup.Child(holder, "Blades");
+        blades.SetActive(false);
+        blades.AddComponent<SphereCollider>().isTrigger = true;
+        blades.GetComponent<SphereCollider>().radius = 2f;
+        BulletBlades cut = blades.AddComponent<BulletBlades>();
+        cut.damage = 30f;
+        cut.totalDamageTime = 1f;
+        Host.Frames(3);
+
+        blades.SetActive(true);
+        Host.Run(1f);
+        Assert.Equal(70f, Health(enemy), 3);
+        Assert.Equal(100f, Health(ally));
+        Host.Run(1.5f);
+        Assert.False(blades.activeSelf);
+        Assert.Same(holder.transform, blades.transform.parent);
+    }
+
+    [Fact]
+    public void ShockWaveWeakensWithDistanceAndPiercesEnemies()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject near = Unit(1, new Vector3(0, 0, 4), 300f);
+        GameObject far = Unit(1, new Vector3(0, 0, 10), 300f);
+        Host.Frames(3);
+
+        BulletShockWave wave = Prefab<BulletShockWave>(0f);
+        wave.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        wave.bulletSpeed = 10f;
+        wave.shootDistance = 12f;
+        Fire(wave, me, Vector3.forward);
+        Host.Run(2f);
+
+        float nearDamage = 300f - Health(near), farDamage = 300f - Health(far);
+        Assert.True(farDamage > 50f && farDamage < nearDamage && nearDamage < 200f, nearDamage + " " + farDamage);
+    }
+
+    [Fact]
+    public void MineWaitsForAnEnemyThenBlasts()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject ally = Unit(0, new Vector3(0, 0, 20));
+        GameObject enemy = Unit(1, new Vector3(0, 0, -20));
+        Host.Frames(3);
+
+        BulletMine mine = Prefab<BulletMine>(60f);
+        mine.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        mine.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        mine.explosionRadius = 3f;
+        mine.mineBody = MatchSetup.Child(mine.gameObject, "Body").transform;
+        mine.jumpEffect = MatchSetup.Child(mine.gameObject, "Jump");
+        Fire(mine, me, Vector3.forward);
+        me.transform.position = new Vector3(0, 0, 30);
+        Host.Run(1f);
+
+        ally.transform.position = Vector3.zero;
+        Host.Run(1f);
+        Assert.Equal(100f, Health(ally));
+
+        ally.transform.position = new Vector3(0, 0, 20);
+        enemy.transform.position = new Vector3(1.2f, 0, 0);
+        Host.Frames(3);
+        Assert.Equal(100f, Health(enemy));
+        Host.Run(1f);
+        Assert.Equal(100f - 60f * (1f - 1.2f / 3f), Health(enemy), 3);
+    }
+
+    // The tracer of a strike is the spawned copy: it stops one unit above the ground, not at the
+    // prefab's 30.
+    [Fact]
+    public void MortarMarksTheSpotThenStrikesAndItsTracerStopsAtTheGround()
+    {
+        GameObject me = Unit(0, new Vector3(0, 0, -20));
+        GameObject hit = Unit(1, Vector3.zero, 200f);
+        GameObject side = Unit(1, new Vector3(3, 0, 0));
+        Host.Frames(3);
+
+        BulletMortar mortar = Prefab<BulletMortar>(100f);
+        mortar.maxLifeTime = 1f;
+        mortar.explosionRadius = 5f;
+        mortar.hitPlace = MatchSetup.Child(mortar.gameObject, "HitPlace").transform;
+        mortar.targetingSystem = MatchSetup.Add<Image>(mortar.gameObject, "Marker").transform;
+        mortar.fakeBullet = Tracer();
+        mortar = mortar.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<BulletMortar>();
+        mortar.SetBullet(0, -999f);
+        Host.Frames(2);
+        Assert.Equal(new Color(0, 255, 0, 0.5f), mortar.targetingSystem.GetComponent<Image>().color);
+
+        Host.Run(1.1f);
+        Assert.Equal(100f, Health(hit), 3);
+        // The shell lands on top of the unit below the marker, a unit above the ground.
+        Assert.Equal(100f - 100f * (1f - (float)System.Math.Sqrt(10) / 5f), Health(side), 3);
+        Host.Run(1f);
+        Transform tracer = Object.FindObjectOfType<FakeFastBullet>().fakeBullet;
+        Assert.InRange(tracer.localPosition.z, 17f, 19.5f);
+    }
+
+    static GameObject Tracer()
+    {
+        GameObject tracer = Host.Prefab("Tracer");
+        FakeFastBullet fake = tracer.AddComponent<FakeFastBullet>();
+        fake.fakeBuletSpeed = 60f;
+        fake.fakeBullet = MatchSetup.Add<TrailRenderer>(tracer, "Shell").transform;
+        return tracer;
+    }
+
+    [Fact]
+    public void ArtilleryShellsFallOnEachPositionInTurn()
+    {
+        GameObject first = Unit(1, new Vector3(0, 0, 10));
+        GameObject second = Unit(1, new Vector3(0, 0, 20));
+        Host.Frames(3);
+
+        BulletArtStrike strike = Prefab<BulletArtStrike>(40f);
+        strike.timeBetweenHits = 0.5f;
+        strike.fakeBullet = Tracer();
+        strike.hitPositions = new Transform[2];
+        for (int i = 0; i < 2; i++)
+        {
+            strike.hitPositions[i] = MatchSetup.Child(strike.gameObject, "Pos", new Vector3(0, 0, 10 * (i + 1))).transform;
+        }
+        strike.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+
+        Host.Run(0.6f);
+        Assert.Equal(60f, Health(first), 3);
+        Assert.Equal(100f, Health(second));
+        Host.Run(0.5f);
+        Assert.Equal(60f, Health(second), 3);
+        Host.Run(1f);
+        Assert.Equal(2, Object.FindObjectsOfType<FakeFastBullet>().Length);
+        foreach (FakeFastBullet fake in Object.FindObjectsOfType<FakeFastBullet>())
+        {
+            Assert.InRange(fake.fakeBullet.localPosition.z, 17f, 19.5f);
+        }
+    }
+
+    [Fact]
+    public void AirStrikeHitsAroundItselfAsItFliesOver()
+    {
+        GameObject ground = new GameObject("Ground");
+        ground.layer = 8;
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+        GameObject ally = Unit(0, new Vector3(0, 0, 5));
+        GameObject first = Unit(1, new Vector3(2, 0, 5));
+        GameObject second = Unit(1, new Vector3(0, 0, 10));
+        Host.Frames(3);
+
+        BulletAirStrike strike = Prefab<BulletAirStrike>(30f);
+        strike.bulletSpeed = 10f;
+        strike.maxLifeTime = 1.2f;
+        strike.fakeBullet = Tracer();
+        GameObject upper = MatchSetup.Child(strike.gameObject, "Upper", new Vector3(0, 20, 0));
+        upper.transform.rotation = Quaternion.Euler(90, 0, 0);
+        strike.upperHitPositions = new[] { upper.transform };
+        strike.hitPositions = new[] { MatchSetup.Child(strike.gameObject, "Pos").transform };
+        strike.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+
+        Host.Run(0.75f);
+        Assert.Equal(70f, Health(first), 3);
+        Assert.Equal(100f, Health(second));
+        Host.Run(0.5f);
+        Assert.Equal(70f, Health(second), 3);
+        Assert.Equal(70f, Health(first), 3);
+        Assert.Equal(100f, Health(ally));
+        Host.Run(0.5f);
+        Assert.Equal(2, Object.FindObjectsOfType<FakeFastBullet>().Length);
+        foreach (FakeFastBullet fake in Object.FindObjectsOfType<FakeFastBullet>())
+        {
+            Assert.InRange(fake.fakeBullet.localPosition.z, 17f, 19.5f);
+        }
+    }
+
+    // The old bullets deal their damage by their own type: lightning is energy, the rifle ballistic.
+    [Fact]
+    public void OldBulletsDamageByTheirType()
+    {
+        GameObject target = Unit(0, new Vector3(0, 0, 5));
+        Host.Frames(3);
+        target.GetComponent<CharacterStats>().aEn = 0.5f;
+
+        GameObject rifle = Host.Prefab("RifleBullet");
+        rifle.AddComponent<LineRenderer>();
+        RifleBullet rifleBullet = rifle.AddComponent<RifleBullet>();
+        rifleBullet.damage = 20f;
+        rifleBullet.hitEffectPrefab = Host.Prefab("Hit");
+        rifle.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Frames(2);
+        Assert.Equal(80f, Health(target), 3);
+
+        GameObject bolt = Host.Prefab("Lightning");
+        bolt.AddComponent<LineRenderer>();
+        Lightning lightning = bolt.AddComponent<Lightning>();
+        lightning.damage = 20f;
+        lightning.maxHitDistance = 30f;
+        lightning.hitEffectPrefab = Host.Prefab("Hit");
+        bolt.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Frames(2);
+        Assert.Equal(70f, Health(target), 3);
+    }
+
+    // ---- Job 13: specials and fields ----
+
+    [Fact]
+    public void MeleeSpecialWithoutAWeaponIdSwingsTheFirstWeapon()
+    {
+        GameObject player = Unit(0, Vector3.zero);
+        player.SetActive(false);
+        player.AddComponent<MaterialManager>().renderers = new List<Transform>();
+        Shooter gun = MatchSetup.Add<Shooter>(player, "Weapon_0");
+        gun.bulletPrefab = Host.Prefab("Shell");
+        player.AddComponent<WeaponManager>().weapons = new[] { gun };
+        player.AddComponent<PerksManager>();
+        player.AddComponent<PlayerController>();
+        GameObject special = MatchSetup.Child(player, "Special_2");
+        ShooterSpecialMelee melee = special.AddComponent<ShooterSpecialMelee>();
+        melee.meleeWeaponConnectionPoint = player.transform;
+        melee.shootersMelee = new[] { MeleeWeapon() };
+        player.SetActive(true);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 2));
+        Host.Frames(3);
+
+        Assert.True(melee.Shoot());
+        Host.Run(1f);
+        Assert.Equal(65f, Health(enemy), 3);
+    }
+
+    [Fact]
+    public void SpecialButtonFiresItsAbilityThenWaitsOutItsCooldown()
+    {
+        GameObject level = new GameObject("GameManager");
+        level.SetActive(false);
+        GameObject flash = MatchSetup.Child(level, "Flash");
+        flash.AddComponent<Image>();
+        level.AddComponent<GameManager>().screenFlash = flash.AddComponent<ScreenFlash>();
+        level.SetActive(true);
+        SpecialButton(1);
+        WeaponSpecialButtonHelper helper = SpecialButton(2);
+        Match();
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10));
+        ButtonsListener hud = new GameObject("HUD").AddComponent<ButtonsListener>();
+        Host.Frames(3);
+        Assert.Equal("2", helper.ammoText.text);
+
+        // After 0.1 s of charging the burst fires for 0.4 s: two shots of 20.
+        hud.PlayerWeaponSpecialFire(2);
+        Host.Run(1f);
+        Assert.Equal(60f, Health(enemy), 3);
+        Assert.Equal("1", helper.ammoText.text);
+        Assert.True(helper.cooldownImage.fillAmount > 0.5f);
+
+        hud.PlayerWeaponSpecialFire(2);
+        Host.Frame();
+        Assert.True(helper.errorSign.activeSelf);
+        Host.Run(1f);
+        Assert.Equal(60f, Health(enemy), 3);
+
+        Host.Run(1.5f);
+        Assert.Equal(0f, helper.cooldownImage.fillAmount);
+        hud.PlayerWeaponSpecialFire(2);
+        Host.Run(1f);
+        Assert.Equal(20f, Health(enemy), 3);
+        Assert.Equal("-", helper.ammoText.text);
+
+        hud.PlayerWeaponSpecialFire(1);
+        Host.Frames(3);
+        Ai companion = Object.FindObjectOfType<Ai>();
+        Assert.Equal(new Vector3(0, 0, -3), companion.transform.position);
+        Assert.Equal(0ul, companion.GetComponent<NetworkAgent>().TeamId);
+    }
+
+    static WeaponSpecialButtonHelper SpecialButton(int num)
+    {
+        GameObject button = new GameObject("SpecialButton_" + num);
+        button.SetActive(false);
+        WeaponSpecialButtonHelper helper = button.AddComponent<WeaponSpecialButtonHelper>();
+        helper.ammoText = MatchSetup.Add<Text>(button, "Ammo");
+        helper.cooldownImage = MatchSetup.Add<Image>(button, "Cooldown");
+        helper.errorSign = MatchSetup.Child(button, "Error");
+        button.SetActive(true);
+        return helper;
+    }
+
+    static ShooterMelee MeleeWeapon()
+    {
+        GameObject weapon = Host.Prefab("Sword");
+        weapon.AddComponent<WeaponCustomizerMelee>();
+        ShooterMelee shooterMelee = weapon.AddComponent<ShooterMelee>();
+        shooterMelee.hitTime = 0.2f;
+        shooterMelee.maxActionTime = 0.4f;
+        shooterMelee.meleeWeaponModel = MatchSetup.Child(weapon, "Model");
+        shooterMelee.meleeWeaponModel.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        shooterMelee.meleeWeaponModel.AddComponent<Animator>();
+
+        BulletMelee blow = Prefab<BulletMelee>(35f);
+        blow.hitCapsuleRadius = 1.5f;
+        blow.hitCapsulePoint1 = blow.transform;
+        blow.hitCapsulePoint2 = MatchSetup.Child(blow.gameObject, "Tip", new Vector3(0, 0, 3)).transform;
+
+        Shooter shooter = MatchSetup.Add<Shooter>(weapon, "Gun");
+        shooter.bulletPrefab = blow.gameObject;
+        shooter.specialWeapon = true;
+        return shooterMelee;
+    }
+
+    [Fact]
+    public void DamagingAndHealingFieldsActOnlyOnThoseInside()
+    {
+        GameObject ally = Unit(0, new Vector3(1, 0, 0));
+        GameObject allyOutside = Unit(0, new Vector3(9, 0, 0));
+        GameObject enemy = Unit(1, new Vector3(-1, 0, 0));
+        GameObject enemyOutside = Unit(1, new Vector3(-9, 0, 0));
+        Host.Frames(3);
+        ally.GetComponent<CharacterStats>().TakeDamage(50f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
+        allyOutside.GetComponent<CharacterStats>().TakeDamage(50f, Vector3.zero, Bullet.BulletType.Ballistic, 1);
+
+        HealingField heal = Prefab<HealingField>(0f);
+        heal.healingDistance = 5f;
+        heal.healingPower = 10f;
+        heal.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+        DamagingForceField burn = Prefab<DamagingForceField>(10f);
+        burn.myTeamId = 0;
+        burn.shootDistance = 5f;
+        burn.gameObject.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(2.5f);
+
+        Assert.Equal(70f, Health(ally), 3);
+        Assert.Equal(50f, Health(allyOutside), 3);
+        Assert.Equal(80f, Health(enemy), 3);
+        Assert.Equal(100f, Health(enemyOutside));
+    }
+
+    [Fact]
+    public void HackFieldTurnsEnemyBotsInsideForAWhile()
+    {
+        GameObject bot = MatchSetup.Character("Bot", 1, 100f);
+        bot.AddComponent<Ai>();
+        GameObject inside = Object.Instantiate(bot, new Vector3(2, 0, 0), Quaternion.identity);
+        GameObject outside = Object.Instantiate(bot, new Vector3(20, 0, 0), Quaternion.identity);
+        Host.Frames(3);
+
+        HackField hack = Prefab<HackField>(0f);
+        hack.hackTime = 1f;
+        hack.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+        Host.Frames(3);
+        Assert.Equal(0ul, inside.GetComponent<NetworkAgent>().TeamIdAi);
+        Assert.Equal(1ul, outside.GetComponent<NetworkAgent>().TeamIdAi);
+        Host.Run(1f);
+        Assert.Equal(1ul, inside.GetComponent<NetworkAgent>().TeamIdAi);
+    }
+
+    [Fact]
+    public void ForceFieldTakesTheHitInsteadOfItsCharacter()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10));
+        GameObject shield = MatchSetup.Child(enemy, "ForceField");
+        shield.SetActive(false);
+        shield.layer = 22;
+        shield.AddComponent<SphereCollider>().radius = 3f;
+        shield.AddComponent<MeshRenderer>();
+        shield.AddComponent<ForceFieldNetworked>();
+        enemy.GetComponent<ComponentFinder>().forceField = shield.transform;
+        shield.SetActive(true);
+        Host.Run(0.5f);
+        // The force field bonus turns it on, as a pickup does.
+        enemy.GetComponent<NetworkAgent>().TurnOnForceField();
+        Host.Run(0.5f);
+
+        BulletLaser laser = Beam<BulletLaser>(120f, 20f);
+        Fire(laser, me, Vector3.forward);
+        Host.Run(0.5f);
+
+        Assert.Equal(100f, Health(enemy));
+        Assert.True(shield.transform.localScale.x < 0.9f);
+    }
+
+    [Fact]
+    public void SimpleForceFieldComesWithTheBonusAndBlocksForItsLifetime()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10), 200f);
+        GameObject shield = MatchSetup.Child(enemy, "ForceField");
+        shield.SetActive(false);
+        shield.tag = "ForceField";
+        shield.AddComponent<SphereCollider>().radius = 3f;
+        ForceFieldSimple field = shield.AddComponent<ForceFieldSimple>();
+        field.totalLifeTime = 2f;
+        enemy.GetComponent<ComponentFinder>().forceField = shield.transform;
+        Host.Frames(3);
+
+        enemy.GetComponent<NetworkAgent>().TurnOnForceField();
+        Host.Run(0.6f);
+        BulletRifle rifle = Beam<BulletRifle>(50f, 20f);
+        Shooter gun = Fire(rifle, me, Vector3.forward);
+        Host.Frames(2);
+        Assert.Equal(200f, Health(enemy));
+
+        Host.Run(2f);
+        Assert.False(shield.activeSelf);
+        gun.StartFire();
+        Host.Frames(2);
+        Assert.Equal(150f, Health(enemy), 3);
+    }
+
+    [Fact]
+    public void FrozenFieldSlowsEnemiesInsideOnly()
+    {
+        CrossPlatformInputManager.VirtualAxis axis = new CrossPlatformInputManager.VirtualAxis("Vertical");
+        CrossPlatformInputManager.RegisterVirtualAxis(axis);
+        axis.Update(1f);
+        GameObject inside = FrostTarget(new Vector3(2, 0, 0));
+        GameObject outside = FrostTarget(new Vector3(-20, 0, 0));
+        Host.Frames(3);
+
+        FrozenField frost = Prefab<FrozenField>(0f);
+        frost.iceCubePrefab = inside.GetComponent<SpecialBulletEffectApplyer>().iceCubePrefab;
+        frost.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Bullet>().SetBullet(0, -999f);
+        Host.Frames(3);
+        Vector3 insideStart = inside.transform.position, outsideStart = outside.transform.position;
+        Host.Run(1f);
+        axis.Remove();
+
+        Assert.InRange((inside.transform.position - insideStart).magnitude, 0f, 0.2f);
+        Assert.InRange((outside.transform.position - outsideStart).magnitude, 4.5f, 5.5f);
+    }
+
+    // An enemy player, so that frost slows the player's own speed.
+    static GameObject FrostTarget(Vector3 position)
+    {
+        GameObject unit = Unit(1, position);
+        unit.SetActive(false);
+        unit.AddComponent<WeaponManager>().weapons = new Shooter[0];
+        unit.AddComponent<PerksManager>();
+        unit.AddComponent<PlayerController>();
+        unit.AddComponent<SpecialBulletEffectApplyer>().iceCubePrefab = Host.Prefab("Ice");
+        unit.GetComponent<SpecialBulletEffectApplyer>().iceCubePrefab.AddComponent<HitEffect>();
+        unit.SetActive(true);
+        return unit;
+    }
+
+    [Fact]
+    public void FireBulletKeepsBurningItsTarget()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 5));
+        enemy.AddComponent<SpecialBulletEffectApplyer>().fireEffectPrefab = Host.Prefab("Fire");
+        enemy.GetComponent<SpecialBulletEffectApplyer>().fireEffectPrefab.AddComponent<HitEffect>();
+        Host.Frames(3);
+
+        BulletLaser laser = Beam<BulletLaser>(10f, 20f);
+        laser.specialEffect = Bullet.BulletSpecialEffect.Fire;
+        laser.specialEffectPower = 5f;
+        laser.specialEffectTime = 3.5f;
+        Fire(laser, me, Vector3.forward);
+        Host.Frames(2);
+        Assert.Equal(90f, Health(enemy), 3);
+        Host.Run(4f);
+        Assert.Equal(75f, Health(enemy), 3);
+    }
+
+    [Fact]
+    public void InvisibilityFieldHidesItsPlayersCharactersForItsLifetime()
+    {
+        Material invisible = new Material();
+        GameObject me = Unit(0, Vector3.zero);
+        me.SetActive(false);
+        MeshRenderer body = me.AddComponent<MeshRenderer>();
+        Material paint = new Material();
+        body.sharedMaterial = paint;
+        MaterialManager mm = me.AddComponent<MaterialManager>();
+        mm.activateImmediately = true;
+        mm.renderers = new List<Transform> { me.transform };
+        GameObject cloak = MatchSetup.Child(me, "Invisibility");
+        cloak.SetActive(false);
+        InvisibilityField field = cloak.AddComponent<InvisibilityField>();
+        field.invisibleMaterial = invisible;
+        field.totalLifeTime = 1f;
+        me.SetActive(true);
+        GameObject enemy = Unit(1, new Vector3(3, 0, 0));
+        Host.Frames(3);
+
+        cloak.SetActive(true);
+        Host.Run(0.5f);
+        Assert.True(me.GetComponent<SearchableCharacter>().IsInvisible);
+        Assert.False(enemy.GetComponent<SearchableCharacter>().IsInvisible);
+        Assert.Same(invisible, body.sharedMaterial);
+        Host.Run(1f);
+        Assert.False(me.GetComponent<SearchableCharacter>().IsInvisible);
+        Assert.Same(paint, body.sharedMaterial);
+    }
+
+    // ---- Job 18: looks ----
+
+    [Fact]
+    public void ColourSetPaintsMeshesAndLaserSights()
+    {
+        Material mesh = new Material();
+        Material laser = new Material { color = Color.red };
+        Host.RegisterResource("Materials/Mesh2", mesh);
+        Host.RegisterResource("Materials/Laser2", laser);
+        PlayerPrefs.SetInt(ArmoryManager.matSetKey, 2);
+
+        GameObject tank = Unit(0, Vector3.zero);
+        tank.SetActive(false);
+        MeshRenderer hull = tank.AddComponent<MeshRenderer>();
+        LineRenderer line = MatchSetup.Add<LineRenderer>(tank, "Sight");
+        LaserSight sight = line.gameObject.AddComponent<LaserSight>();
+        MaterialManager mm = tank.AddComponent<MaterialManager>();
+        mm.activateImmediately = true;
+        mm.renderers = new List<Transform> { tank.transform };
+        tank.SetActive(true);
+        tank.GetComponent<NetworkAgent>().SetMyMaterial();
+
+        Assert.Same(mesh, hull.sharedMaterial);
+        Assert.Same(laser, line.sharedMaterial);
+        Assert.Equal(0f, line.colorGradient.alphaKeys[1].alpha);
+
+        tank.AddComponent<DisableLaserSights>().DisableLS();
+        Assert.False(sight.enabled);
+        Assert.Equal(0.075f, line.startWidth);
+    }
+
+    [Fact]
+    public void TextureScrollsAndWrapsBack()
+    {
+        GameObject water = new GameObject("Water");
+        water.SetActive(false);
+        water.transform.localScale = new Vector3(20, 1, 8);
+        water.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        TextureRepeater repeater = water.AddComponent<TextureRepeater>();
+        repeater.speedX = 30f;
+        water.SetActive(true);
+        Host.Frames(2);
+
+        Material mat = water.GetComponent<MeshRenderer>().material;
+        Assert.Equal(new Vector2(5, 2), mat.mainTextureScale);
+        Assert.True(mat.mainTextureOffset.x > 0f && mat.mainTextureOffset.x < 20f);
+        Host.Frames(40);
+        Assert.Equal(new Vector2(1, 1), mat.mainTextureOffset);
+    }
+
+    [Fact]
+    public void RainDimsTheLightAndStormFlashesIt()
+    {
+        GameObject sun = new GameObject("Sun");
+        Light light = sun.AddComponent<Light>();
+        GameObject rain = new GameObject("Rain");
+        ParticleSystem drops = rain.AddComponent<ParticleSystem>();
+        GameObject weather = new GameObject("Weather");
+        weather.SetActive(false);
+        WeatherManager manager = weather.AddComponent<WeatherManager>();
+        manager.maxStepTime = 10f;
+        manager.weatherEffect = rain;
+        manager.mainGameLight = light;
+        manager.effectOffLightPower = 1f;
+        manager.effectOnLightPower = 0.4f;
+        weather.SetActive(true);
+
+        // Dry and rainy spells last 6 to 10 s; the light fades over a tenth of the rain.
+        Host.Run(11.2f);
+        Assert.True(rain.activeSelf && drops.isPlaying && drops.emission.enabled);
+        Assert.InRange(light.intensity, 0.4f, 0.45f);
+        Host.Run(9.3f);
+        Assert.InRange(light.intensity, 0.95f, 1f);
+        Assert.False(drops.emission.enabled);
+
+        manager.EnableWeatherManager(false);
+        weather.SetActive(false);
+        WeatherManagerStorm storm = weather.AddComponent<WeatherManagerStorm>();
+        storm.maxStepTime = 5f;
+        storm.mainGameLight = light;
+        weather.SetActive(true);
+        float brightest = 0f;
+        for (int i = 0; i < 30; i++)
+        {
+            Host.Frame();
+            brightest = Mathf.Max(brightest, light.intensity);
+        }
+        Assert.True(brightest > 5f);
+        Host.Run(2f);
+        Assert.Equal(1f, light.intensity, 2);
+    }
+
+    [Fact]
+    public void ScreenFlashFadesOut()
+    {
+        GameObject screen = new GameObject("Flash");
+        Image image = screen.AddComponent<Image>();
+        ScreenFlash flash = screen.AddComponent<ScreenFlash>();
+
+        flash.VisualiseFlash(1);
+        Host.Frames(1);
+        Assert.True(image.enabled);
+        Assert.Equal(0.2f, image.color.a, 2);
+        Host.Run(1f);
+        Assert.Equal(0.1f, image.color.a, 1);
+        Host.Run(1.1f);
+        Assert.False(image.enabled);
+    }
+}
