@@ -479,7 +479,9 @@ public class MatchTests
         stick.SetActive(true);
         Host.Frame();
 
-        joystick.OnDrag(new PointerEventData(null) { position = new Vector2(500f, 200f) });
+        Host.SetMouse(new Vector3(300f, 200f, 0f), true);
+        Host.Frame();
+        joystick.OnPointerDown(new PointerEventData(null));
         Host.Run(1f);
 
         Assert.True(player.transform.position.x > 14f);

@@ -334,6 +334,9 @@ public class MenuTests
             control.OnPointerDown(new PointerEventData(null) { position = new Vector2(10, 0) });
             control.OnDrag(new PointerEventData(null) { position = new Vector2(60, 50) });
             control.OnDrag(new PointerEventData(null) { position = new Vector2(500, 50) });
+            Host.SetTouches(new Touch(), new Touch());
+            Host.Frame();
+            control.OnDrag(new PointerEventData(null) { position = new Vector2(30, 50) });
             control.OnEndDrag(new PointerEventData(null));
         }
         finally
