@@ -10,4 +10,9 @@ public class UIScreenPause : UIScreen
 		if(Networking.PrimarySocket == null)
 			Time.timeScale = 0.01f;
 	}
+
+	protected override void ActionsOnDeactivation()
+	{
+		Time.timeScale = 1f;
+	}
 }

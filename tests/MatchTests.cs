@@ -344,6 +344,33 @@ public class MatchTests
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
     }
 
+    [Fact]
+    public void OlderTurretFollowsThePlayerAndShootsTheTaggedTargetInSight()
+    {
+        new GameObject("Player").transform.position = new Vector3(3f, 0f, 0f);
+        GameObject target = new GameObject("Target");
+        target.tag = "Enemy";
+        target.AddComponent<SphereCollider>().radius = 1f;
+        target.transform.position = new Vector3(0f, 0f, 15f);
+        GameObject turret = new GameObject("OldTurret");
+        turret.SetActive(false);
+        turret.AddComponent<NavMeshAgent>().speed = 3f;
+        Child(turret, "ForceField");
+        GameObject shell = Host.Prefab("Shell");
+        shell.tag = "Shell";
+        Add<Shooter>(Child(turret, "WeaponPlatform"), "Weapon_1").bulletPrefab = shell;
+        TurretAI ai = turret.AddComponent<TurretAI>();
+        ai.targetTag = "Enemy";
+        ai.scanRadius = 30f;
+        ai.rotationSpeed = 180f;
+        turret.SetActive(true);
+
+        Host.Run(4f);
+
+        Assert.True(Vector3.Distance(turret.transform.position, new Vector3(3f, 0f, 0f)) < 0.5f);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+    }
+
     // ---- Job 14: damage, death and pickups ----
 
     [Fact]
@@ -447,14 +474,14 @@ public class MatchTests
     }
 
     [Fact]
-    public void PauseSlowsTimeOnlyInAnOfflineGame()
+    public void PauseSlowsTimeOnlyInAnOfflineGameUntilItCloses()
     {
         Play();
         game.ChangeMode(UIScreen.UIScreenType.GamePauseUI);
         Assert.Equal(0.01f, Time.timeScale);
 
-        Time.timeScale = 1f;
         game.ChangeMode(UIScreen.UIScreenType.GameUI);
+        Assert.Equal(1f, Time.timeScale);
         Networking.Host();
         game.ChangeMode(UIScreen.UIScreenType.GamePauseUI);
         Assert.Equal(1f, Time.timeScale);
