@@ -40,7 +40,8 @@ public class NetworkAgent : NetworkedMonoBehavior
 	public float LinearMovingSpeed { get; set; }
 	public ForceFieldNetworked ForceFieldNetworked { get; set; }
 	public ForceFieldSimple ForceFieldSimple { set { forceFieldSimple = value; } }
-	public float ForceFieldScale { get; set; }
+	// A character comes with its shield up until the copy that controls it says otherwise.
+	public float ForceFieldScale { get; set; } = 1f;
 
 	void Awake()
 	{

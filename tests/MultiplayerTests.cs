@@ -128,6 +128,8 @@ public class MultiplayerTests
     {
         HostArena();
         NetworkAgent tank = spawner.OwnerPlayer.GetComponent<NetworkAgent>();
+        tank.ForceFieldNetworked.RecieveDamage(1000f);
+        Host.Frame();
         Assert.Equal(0f, tank.ForceFieldScale);
 
         GameObject bonus = Host.Prefab("Bonus");

@@ -663,7 +663,7 @@ public class WeaponTests
     }
 
     [Fact]
-    public void ForceFieldTakesTheHitInsteadOfItsCharacter()
+    public void ForceFieldIsUpAtSpawnAndTakesTheHitInsteadOfItsCharacter()
     {
         GameObject me = Unit(0, Vector3.zero);
         GameObject enemy = Unit(1, new Vector3(0, 0, 10));
@@ -675,9 +675,6 @@ public class WeaponTests
         shield.AddComponent<ForceFieldNetworked>();
         enemy.GetComponent<ComponentFinder>().forceField = shield.transform;
         shield.SetActive(true);
-        Host.Run(0.5f);
-        // The force field bonus turns it on, as a pickup does.
-        enemy.GetComponent<NetworkAgent>().TurnOnForceField();
         Host.Run(0.5f);
 
         BulletLaser laser = Beam<BulletLaser>(120f, 20f);
