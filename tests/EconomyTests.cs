@@ -5,6 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MatchSetup;
 
 // Jobs 3 to 7: the menu scene's crystals bar, rank, notices, experience shop and daily bonus panel,
 // and the armory's loadout toggles, price labels and camera.
@@ -24,14 +25,6 @@ public class EconomyTests
         Host.Reset();
         RemoteSettingsManager.appVersion = 0;
         Host.RegisterScene("menu", BuildMenu);
-    }
-
-    static T Ui<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.AddComponent<RectTransform>();
-        return go.AddComponent<T>();
     }
 
     static T Panel<T>(string name, Transform parent) where T : UISingleScreenBase

@@ -18,6 +18,15 @@ static class MatchSetup
         return Child(parent, name).AddComponent<T>();
     }
 
+    // A UI element: a RectTransform with the component.
+    public static T Ui<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.AddComponent<RectTransform>();
+        return go.AddComponent<T>();
+    }
+
     // A character prefab: stats, agent, the parts that AI and stats look up, a gun and a health bar.
     public static GameObject Character(string name, ulong team, float health, int power = 1)
     {

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MatchSetup;
 
 // Jobs 1, 2, 8, 19, 20, 21: the "menu" scene as it is built for the start: a canvas with
 // MenuManager, its screens and panels, the crystals bar, the ad manager and the main camera.
@@ -29,14 +30,6 @@ public class MenuTests
         RemoteSettingsManager.appVersion = 0;
         RemoteSettingsManager.versionChecked = false;
         Host.RegisterScene("menu", BuildMenu);
-    }
-
-    static T Ui<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        go.AddComponent<RectTransform>();
-        return go.AddComponent<T>();
     }
 
     static Toggle On(Toggle toggle)

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MatchSetup;
 
 // Job 17: games hosted (or joined) over the in-process Forge stand-in; remote players and their RPCs
 // are the test's part (Networking.PlayerJoined / PlayerLeft / RemoteRPC).
@@ -24,13 +25,6 @@ public class MultiplayerTests
         new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
         new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
         return new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
     }
 
     // A tank as the armory's models are: agent, stats, weapons, input, a battle platform and a shield.
