@@ -91,6 +91,7 @@ public class CameraFollow : MonoBehaviour
         Bullet.OnCameraShake += CameraShake;
         PlayerSpawner.OnPlayerSpawnedCam += SetTarget;
         SettingsManager.OnThirdPersonModeChange += SetThirdPersonMode;
+        thirdPersonMode = SettingsManager.enableThirdPersonMode;
         SetOffsets();
     }
     protected virtual void SetOffsets()

@@ -5,6 +5,7 @@ using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static MatchSetup;
 
@@ -13,7 +14,7 @@ using static MatchSetup;
 // GameManager, the crystals and rank; each test adds its enemies, bases and drones.
 public class MatchTests
 {
-    GameObject directorPrefab;
+    GameObject directorPrefab, tank;
     PlayerSpawner spawner;
     GameManager game;
     CameraFollow cameraFollow;
@@ -28,7 +29,7 @@ public class MatchTests
         directorPrefab = Host.Prefab("DirectorPVE");
         directorPrefab.tag = "Director";
         directorPrefab.AddComponent<Director>().respawnCount = 1;
-        GameObject tank = Tank();
+        tank = Tank();
         Host.RegisterScene("level3", () => Level(tank));
     }
 
@@ -50,13 +51,13 @@ public class MatchTests
         hudGo.SetActive(false);
         game = hudGo.AddComponent<GameManager>();
         GameObject flash = Child(hudGo, "ScreenFlash");
-        flash.AddComponent<Image>();
+        flash.AddComponent<Image>().enabled = false;
         game.screenFlash = flash.AddComponent<ScreenFlash>();
         game.waveNumText = waveText = Add<Text>(hudGo, "WaveNum");
         game.unlockBonus = 50;
         UIScreenGame gameScreen = Screen<UIScreenGame>(hudGo, UIScreen.UIScreenType.GameUI);
         gameScreen.gameAdditionalUI = Child(gameScreen.gameObject, "Additional");
-        gameScreen.HealthBarsCanvas = Add<Canvas>(gameScreen.gameObject, "HealthBars");
+        gameScreen.HealthBarsCanvas = Add<Canvas>(gameScreen.gameObject, "HealthBarsCanvas");
         hud = gameScreen;
         UIScreenRespawn respawn = Screen<UIScreenRespawn>(hudGo, UIScreen.UIScreenType.GameRespawnUI);
         respawn.respawnsLeftCount = respawnsText = Add<Text>(respawn.gameObject, "RespawnsLeft");
@@ -122,15 +123,20 @@ public class MatchTests
 
     static GameObject Drone(ulong team, Vector3 position, bool protector = false)
     {
-        GameObject prefab = Character("Drone", team, 50f);
-        Ai ai = prefab.AddComponent<Ai>();
+        return Spawn(Aim(Character("Drone", team, 50f), protector), position);
+    }
+
+    // The AI of a drone or the demo tank: sight 20, range 15; a protector walks by its agent.
+    static GameObject Aim(GameObject prefab, bool protector = false)
+    {
+        Ai ai = prefab.GetComponent<Ai>() ?? prefab.AddComponent<Ai>();
         ai.scanRadius = 20f;
         ai.shootRadius = 15f;
         ai.rotationSpeed = 200f;
         ai.Protector = protector;
         if (protector)
             prefab.AddComponent<NavMeshAgent>();
-        return Spawn(prefab, position);
+        return prefab;
     }
 
     // ---- Job 9: level select and match start ----
@@ -170,7 +176,7 @@ public class MatchTests
     // ---- Job 10: enemy waves ----
 
     [Fact]
-    public void EnemyBaseSendsWavesWithinItsPowerAndRaisesItsTierAsItsHealthFalls()
+    public void EnemyBaseSendsWavesWithinItsPowerRaisesItsTierAsItsHealthFallsAndRegenerates()
     {
         Play();
         Add<Slider>(new GameObject("EnemyBaseHealthSlider"), "Slider").transform.parent.gameObject.AddComponent<HealthSlider>();
@@ -186,6 +192,7 @@ public class MatchTests
         BaseSpawner spawning = baseGo.AddComponent<BaseSpawner>();
         spawning.respawnPositions = new[] { Child(baseGo, "Gate", new Vector3(0f, 0f, 30f)).transform };
         spawning.startReinforcementsCooldownTime = 10f;
+        spawning.regenerate = true;
         GameObject[] tiers = Enumerable.Range(1, 5).Select(t => Character("Tier" + t, 0, 20f, 4)).ToArray();
         spawning.actorPrefabsTier1 = new[] { tiers[0] };
         spawning.actorPrefabsTier2 = new[] { tiers[1] };
@@ -200,10 +207,12 @@ public class MatchTests
         Assert.Equal(777ul, CharacterStats.searhableCharacters.First(sc => sc.scTransform.name == "Tier2(Clone)").scTeamId);
 
         // Below 30% health the base jumps to tier 5 and power (2 + 1) * 15 = 45 for all its units.
+        // Its health (1100 for team 777 at tier 2) comes back by 2 * 0.75 / 1000 of it each second.
         stats.TakeDamage(stats.maxHealth * 0.8f, baseGo.transform.position, Bullet.BulletType.Ballistic, 0);
-        Host.Run(14f, 0.05f);
+        Host.Run(14.5f, 0.05f);
         Assert.Equal(8, Count("Tier5(Clone)"));
         Assert.Equal(3, Count("Tier2(Clone)"));
+        Assert.Equal(220f + 14 * 1.65f, stats.currentHealth, 2);
     }
 
     [Fact]
@@ -269,6 +278,81 @@ public class MatchTests
         Transform platform = drone.GetComponent<ComponentFinder>().WeaponPlatform();
         Assert.True(Vector3.Angle(platform.forward, near.transform.position - platform.position) < 15f);
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+    }
+
+    // The healer's gun is a beam that heals; it picks the hurt ally, not the hurt enemy nearer by.
+    [Fact]
+    public void HealerDroneHealsTheHurtAllyOnly()
+    {
+        Play();
+        GameObject ally = Spawn(Character("Ally", 0, 100f), new Vector3(0f, 0f, 10f));
+        GameObject enemy = Spawn(Character("Enemy", 1, 100f), new Vector3(0f, 0f, -6f));
+        GameObject prefab = Aim(Character("Healer", 0, 50f));
+        prefab.GetComponent<Ai>().healer = true;
+        BulletRifle beam = Host.Prefab("HealBeam").AddComponent<BulletRifle>();
+        beam.gameObject.AddComponent<LineRenderer>();
+        beam.hitEffectPrefab = Host.Prefab("Hit");
+        beam.damage = -5f;
+        beam.shootDistance = 20f;
+        prefab.GetComponentInChildren<Shooter>().bulletPrefab = beam.gameObject;
+        Host.Frames(3);
+        ally.GetComponent<CharacterStats>().TakeDamage(60f, ally.transform.position, Bullet.BulletType.Ballistic, 1);
+        enemy.GetComponent<CharacterStats>().TakeDamage(60f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
+
+        Spawn(prefab, Vector3.zero);
+        Host.Run(4f);
+
+        Assert.Equal(100f, Health(ally));
+        Assert.Equal(40f, Health(enemy));
+    }
+
+    // The menu plays a demo battle: its spawner puts the tank in itself, driven by its AI.
+    [Fact]
+    public void MenuDemoTankPicksItsTargetAndFires()
+    {
+        Aim(tank);
+        GameObject enemyPrefab = Character("Enemy", 1, 50f);
+        Host.RegisterScene("menu", () =>
+        {
+            new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
+            new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
+            new GameObject("PlayerSpawnPosPVE");
+            spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
+            spawner.directorDemo = Host.Prefab("DirectorDemo");
+            spawner.directorDemo.tag = "Director";
+            spawner.directorDemo.AddComponent<Director>();
+            spawner.models = new[] { tank };
+            spawner.playerModel = 1;
+        });
+        SceneManager.LoadScene("menu");
+        GameObject enemy = Spawn(enemyPrefab, new Vector3(6f, 0f, 6f));
+        Host.Run(2f);
+
+        GameObject player = Assert.Single(Object.FindObjectsOfType<PlayerController>()).gameObject;
+        Assert.False(player.GetComponent<PlayerController>().enabled);
+        Transform platform = player.GetComponent<ComponentFinder>().WeaponPlatform();
+        Assert.True(Vector3.Angle(platform.forward, enemy.transform.position - platform.position) < 15f);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+        Assert.Null(enemy.GetComponent<CharacterStats>().HealthSlider);
+    }
+
+    // A round trip between the two markers takes 2 / speed seconds.
+    [Fact]
+    public void MoverGoesBackAndForthBetweenItsMarkers()
+    {
+        GameObject mover = new GameObject("Patrol");
+        mover.SetActive(false);
+        MoveBetweenAandB move = mover.AddComponent<MoveBetweenAandB>();
+        move.speed = 0.5f;
+        move.pos1Transform = new GameObject("A").transform;
+        move.pos2Transform = new GameObject("B").transform;
+        move.pos2Transform.position = new Vector3(8f, 0f, 0f);
+        mover.SetActive(true);
+
+        Host.Run(1f);
+        Assert.Equal(4f, mover.transform.position.x, 2);
+        Host.Run(2.5f);
+        Assert.Equal(2f, mover.transform.position.x, 2);
     }
 
     [Fact]
@@ -394,6 +478,40 @@ public class MatchTests
         Assert.Empty(Object.FindObjectsOfType<Bonus>());
     }
 
+    // The bar over an enemy (third-person view: on the point a unit above it) shows on a hit,
+    // follows it and fades out over the last third of its 2 s.
+    [Fact]
+    public void HealthBarOverAnEnemyShowsOnAHitFollowsItAndFades()
+    {
+        SettingsManager.enableThirdPersonMode = true;
+        Play();
+        GameObject prefab = Character("Enemy", 1, 50f);
+        GameObject bar = prefab.GetComponent<CharacterStats>().healthBarPrefab = Host.Prefab("HoverHealthBar");
+        bar.AddComponent<CanvasGroup>();
+        Slider slider = Add<Slider>(bar, "Slider");
+        HealthSliderHover hover = bar.AddComponent<HealthSliderHover>();
+        hover.sliderImage = Add<Image>(slider.gameObject, "Fill");
+        GameObject enemy = Spawn(prefab, new Vector3(10f, 0f, 14f));
+        Host.Run(0.5f);
+        hover = (HealthSliderHover)enemy.GetComponent<CharacterStats>().HealthSlider;
+        Assert.False(hover.gameObject.activeSelf);
+        Assert.Equal("HealthBarsCanvas", hover.transform.parent.name);
+
+        enemy.GetComponent<CharacterStats>().TakeDamage(20f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
+        enemy.transform.position += new Vector3(3f, 0f, 0f);
+        Host.Frames(3);
+        Camera cam = cameraFollow.GetComponent<Camera>();
+        Assert.True(hover.gameObject.activeSelf);
+        Assert.Equal(0.6f, hover.GetComponentInChildren<Slider>().value, 3);
+        Assert.Equal(hover.enemyColor, hover.sliderImage.color);
+        Assert.True(Vector3.Distance(cam.WorldToScreenPoint(enemy.transform.position + Vector3.up), hover.transform.position) < 0.01f);
+
+        Host.Run(1.5f);
+        Assert.InRange(hover.GetComponent<CanvasGroup>().alpha, 0.6f, 0.9f);
+        Host.Run(0.5f);
+        Assert.False(hover.gameObject.activeSelf);
+    }
+
     [Fact]
     public void ArmourCutsTheDamageOfItsOwnTypeOnly()
     {
@@ -440,6 +558,53 @@ public class MatchTests
         Assert.Equal(30f, Health(crawler));
         crawler.GetComponent<CharacterStats>().TakeDamage(10f, Vector3.zero, Bullet.BulletType.Ballistic, 0);
         Assert.Equal(20f, Health(crawler));
+    }
+
+    // The HUD and the camera hear the player's hits: a red flash and a shake. A blast shakes the
+    // camera by its distance from the view, not at all past 25 units.
+    [Fact]
+    public void PlayerHitFlashesTheScreenRedAndItAndNearBlastsShakeTheCamera()
+    {
+        SettingsManager.enableThirdPersonMode = true;
+        Play();
+        GameObject player = spawner.OwnerPlayer;
+        Transform view = player.GetComponent<ComponentFinder>().cameraPosThirdPerson;
+        Image flash = game.screenFlash.GetComponent<Image>();
+        GameObject blast = Host.Prefab("Blast");
+        blast.AddComponent<HitEffect>().cameraShakeCoeff = 1f;
+        Host.Run(2f);
+        Assert.False(flash.enabled);
+
+        player.GetComponent<CharacterStats>().TakeDamage(60f, player.transform.position, Bullet.BulletType.Ballistic, 1);
+        Assert.True(flash.enabled);
+        Assert.Equal(new Color(1f, 0f, 0f, 0.2f), flash.color);
+        Host.Frames(6);
+        Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) > 0.5f);
+        Host.Run(1f);
+        Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) < 0.05f);
+
+        Spawn(blast, player.transform.position + new Vector3(0f, 0f, 30f));
+        Host.Frames(6);
+        Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) < 0.05f);
+        Host.Run(0.2f);
+        Spawn(blast, player.transform.position);
+        Host.Frames(6);
+        Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) > 0.5f);
+    }
+
+    [Fact]
+    public void CrystalPickupAddsACrystal()
+    {
+        Play();
+        GameObject bonus = Host.Prefab("Crystal");
+        bonus.AddComponent<Rigidbody>().isKinematic = true;
+        bonus.AddComponent<SphereCollider>().isTrigger = true;
+        bonus.AddComponent<Bonus>().bonus_type = Bonus.Bonus_type.crystals;
+
+        Spawn(bonus, spawner.OwnerPlayer.transform.position + new Vector3(1f, 0f, 0f));
+        Host.Run(1f);
+
+        Assert.Equal(1, CrystalsManager.GetCrystalsCount());
     }
 
     // ---- Job 15: match end and pause ----
@@ -491,9 +656,11 @@ public class MatchTests
     // ---- Job 16: camera and touch controls ----
 
     [Fact]
-    public void CameraFollowsTheTankThatTheJoystickDrivesAndItsTracksRoll()
+    public void CameraFollowsTheTankThatTheJoystickDrivesAndItsTracksWalkAndDustFollowItsSpeed()
     {
         SettingsManager.enableThirdPersonMode = true;
+        tank.AddComponent<Animator>();
+        Child(tank.GetComponent<ComponentFinder>().battlePlatform.gameObject, "MovingDust").SetActive(false);
         Play();
         GameObject player = spawner.OwnerPlayer;
         GameObject controls = new GameObject("Controls");
@@ -501,7 +668,7 @@ public class MatchTests
         GameObject stick = Child(controls, "Joystick");
         stick.SetActive(false);
         stick.AddComponent<RectTransform>().position = new Vector3(200f, 200f, 0f);
-        UnityStandardAssets.CrossPlatformInput.Joystick joystick = stick.AddComponent<UnityStandardAssets.CrossPlatformInput.Joystick>();
+        Joystick joystick = stick.AddComponent<Joystick>();
         joystick.backgroundTransform = Add<RectTransform>(controls, "Background");
         stick.SetActive(true);
         Host.Frame();
@@ -515,5 +682,78 @@ public class MatchTests
         Transform view = player.GetComponent<ComponentFinder>().cameraPosThirdPerson;
         Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) < 0.5f);
         Assert.True(player.GetComponentInChildren<MeshRenderer>().material.mainTextureOffset.y > 1f);
+        // The stick, 100 px out of its 1920 / 17 px, drives the tank at that share of 5; the walk
+        // plays at 0.9 of the speed and the dust shows.
+        Animator walk = player.GetComponent<Animator>();
+        GameObject dust = player.GetComponent<ComponentFinder>().battlePlatform.Find("MovingDust").gameObject;
+        Assert.Equal(0.9f * 5f * 100f / (1920f / 17f), walk.speed, 2);
+        Assert.True(dust.activeSelf);
+
+        joystick.OnPointerUp(new PointerEventData(null));
+        Host.Run(1f);
+        Assert.Equal(0f, walk.speed);
+        Assert.False(dust.activeSelf);
+    }
+
+    // With twin stick saved in the settings, the view sits 12 units behind the tank on a
+    // rig tilted 60 degrees down; the aim stick pushed fully right moves it 2.5 units right.
+    [Fact]
+    public void TwinStickCameraLooksAheadWithTheAimStick()
+    {
+        SettingsManager.enableThirdPersonMode = false;
+        Play();
+        Transform view = spawner.OwnerPlayer.GetComponent<ComponentFinder>().cameraPosTwinStick;
+        GameObject controls = new GameObject("Controls");
+        controls.AddComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
+        GameObject stick = Child(controls, "AimJoystick");
+        stick.SetActive(false);
+        stick.AddComponent<RectTransform>().position = new Vector3(1700f, 200f, 0f);
+        Joystick joystick = stick.AddComponent<Joystick>();
+        joystick.horizontalAxisName = "AimHorizontal";
+        joystick.verticalAxisName = "AimVertical";
+        joystick.moveCamera = true;
+        joystick.backgroundTransform = Add<RectTransform>(controls, "Background");
+        stick.SetActive(true);
+        Host.Run(2f);
+        Transform cam = cameraFollow.transform;
+        Assert.True(Vector3.Distance(new Vector3(10f, 12f * Mathf.Sin(60f * Mathf.Deg2Rad), -1f), view.position) < 0.01f);
+        Assert.True(Vector3.Distance(view.position, cam.position) < 0.05f);
+        Assert.True(Quaternion.Angle(view.rotation, cam.rotation) < 1f);
+
+        joystick.OnDrag(new PointerEventData(null) { position = new Vector2(1900f, 200f) });
+        Host.Run(2f);
+        Assert.True(Vector3.Distance(view.position + new Vector3(2.5f, 0f, 0f), cam.position) < 0.05f);
+        joystick.OnPointerUp(new PointerEventData(null));
+        Host.Run(2f);
+        Assert.True(Vector3.Distance(view.position, cam.position) < 0.05f);
+    }
+
+    // The menu's camera circles "Player" at a degree a second; the weather keeps ahead of it by
+    // the view mode's offsets.
+    [Fact]
+    public void MenuCameraCirclesThePlayerAndTheWeatherKeepsAheadOfIt()
+    {
+        SettingsManager.enableThirdPersonMode = true;
+        new GameObject("Player").transform.position = new Vector3(5f, 0f, 5f);
+        Transform cam = new GameObject("Main Camera").transform;
+        cam.gameObject.AddComponent<Camera>();
+        cam.position = new Vector3(5f, 4f, -5f);
+        cam.gameObject.AddComponent<CameraRotate>();
+        FollowTheCamera rain = new GameObject("Rain").AddComponent<FollowTheCamera>();
+        rain.offsetThirdPersonX = 10f;
+        rain.offsetThirdPersonY = 6f;
+        rain.offsetTwinStickX = 4f;
+        rain.offsetTwinStickY = 12f;
+
+        Host.Run(10f);
+        Vector3 circled = new Vector3(5f, 0f, 5f) + Quaternion.Euler(0f, -10f, 0f) * new Vector3(0f, 4f, -10f);
+        Assert.True(Vector3.Distance(circled, cam.position) < 0.01f);
+        Vector3 ahead = cam.position + cam.forward * 10f;
+        Assert.True(Vector3.Distance(new Vector3(ahead.x, cam.position.y + 6f, ahead.z), rain.transform.position) < 0.01f);
+
+        SettingsManager.enableThirdPersonMode = false;
+        Host.Frame();
+        ahead = cam.position + cam.forward * 4f;
+        Assert.True(Vector3.Distance(new Vector3(ahead.x, cam.position.y + 12f, ahead.z), rain.transform.position) < 0.01f);
     }
 }
