@@ -200,6 +200,8 @@ public class ForceFieldNetworked : ForceField
 	{
 		if (enable)
 		{
+			StopCoroutine("StartTimer");
+			StopCoroutine("LifeTime");
 			StartCoroutine("StartTimer");
 			rend.enabled = true;
 			col.enabled = true;

@@ -27,6 +27,14 @@ static class MatchSetup
         return go.AddComponent<T>();
     }
 
+    // What every level has for PlayerSpawner to read the player's rank from.
+    public static PlayerSpawner Spawner()
+    {
+        new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
+        new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
+        return new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
+    }
+
     // A character prefab: stats, agent, the parts that AI and stats look up, a gun and a health bar.
     public static GameObject Character(string name, ulong team, float health, int power = 1)
     {

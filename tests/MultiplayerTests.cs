@@ -19,14 +19,6 @@ public class MultiplayerTests
         Host.Reset();
     }
 
-    // What every level has for PlayerSpawner to read the player's rank from.
-    static PlayerSpawner Spawner()
-    {
-        new GameObject("ExperienceVisualizer").AddComponent<ExperienceVisualizer>().rankSprites = new Sprite[1];
-        new GameObject("CrystalsManager").AddComponent<CrystalsManager>();
-        return new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
-    }
-
     // A tank as the armory's models are: agent, stats, weapons, input, a battle platform and a shield.
     static GameObject Tank()
     {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
@@ -512,6 +513,182 @@ public class WeaponTests
         Assert.Equal(70f, Health(target), 3);
     }
 
+    // The older rocket splashes each unit it can see from where it bursts, less with distance; a
+    // wall (layer 8) shields what stands behind it. The older plasma ball stops at a ForceField shield.
+    [Fact]
+    public void OldRocketSplashesWhatItSeesAndPlasmaBallStopsAtAShield()
+    {
+        GameObject hit = Unit(1, new Vector3(0, 0, 10));
+        GameObject side = Unit(1, new Vector3(3, 0, 8));
+        GameObject hidden = Unit(1, new Vector3(-3, 0, 8));
+        hit.layer = side.layer = hidden.layer = 0;
+        GameObject wall = new GameObject("Wall");
+        wall.layer = 8;
+        wall.transform.position = new Vector3(-1.6f, 0, 8);
+        wall.AddComponent<BoxCollider>().size = new Vector3(0.2f, 4, 4);
+        Host.Frames(3);
+
+        GameObject rocket = Host.Prefab("Rocket");
+        rocket.AddComponent<SphereCollider>().isTrigger = true;
+        Rocket rocketShell = rocket.AddComponent<Rocket>();
+        rocketShell.explosionEffect = Host.Prefab("Blast");
+        rocketShell.shellSpeed = 10f;
+        rocketShell.damage = 100f;
+        rocketShell.explosionRadius = 5f;
+        rocket.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(1.5f);
+        // It touches the unit at z 8.6 and bursts a step later, at 8.8.
+        Assert.Equal(100f - 100f * (1f - 1.2f / 5f), Health(hit), 3);
+        Assert.Equal(100f - 100f * (1f - (float)System.Math.Sqrt(9.64) / 5f), Health(side), 3);
+        Assert.Equal(100f, Health(hidden));
+
+        GameObject ball = Host.Prefab("PlasmaBall");
+        ball.AddComponent<SphereCollider>().isTrigger = true;
+        SlowBullet plasma = ball.AddComponent<SlowBullet>();
+        plasma.hitEffectPrefab = Host.Prefab("Hit");
+        plasma.shellSpeed = 10f;
+        plasma.shootDistance = 20f;
+        plasma.damage = 20f;
+        GameObject shield = MatchSetup.Child(side, "Shield");
+        shield.tag = "ForceField";
+        shield.AddComponent<SphereCollider>().radius = 2f;
+        float health = Health(side);
+        for (int shot = 0; shot < 2; shot++)
+        {
+            ball.Spawn(Vector3.zero, Quaternion.LookRotation(side.transform.position));
+            Host.Run(1.5f);
+            Assert.Equal(health - 20f * shot, Health(side), 3);
+            shield.SetActive(false);
+        }
+    }
+
+    // The older homing missile turns onto the nearest unit tagged as its target and splashes only
+    // such units; a laser beam across its way shoots it down.
+    [Fact]
+    public void OldHomingMissileSeeksItsTargetAndALaserBeamShootsItDown()
+    {
+        GameObject player = Unit(0, new Vector3(8, 0, 12));
+        player.tag = "Player";
+        GameObject bystander = Unit(1, new Vector3(10, 0, 14));
+        Host.Frames(3);
+
+        GameObject missile = Host.Prefab("Missile");
+        missile.AddComponent<SphereCollider>().isTrigger = true;
+        HomingMissle homing = missile.AddComponent<HomingMissle>();
+        homing.explosionEffect = Host.Prefab("Blast");
+        homing.maxLifeTime = 5f;
+        homing.timeBeforeLock = 0.2f;
+        homing.homingSensitivity = 4f;
+        homing.shellSpeed = 10f;
+        homing.damage = 60f;
+        homing.explosionRadius = 6f;
+        homing.startHealth = 10f;
+        missile.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(3f);
+        // It bursts on touching the player, at most 1.5 from its centre.
+        Assert.InRange(Health(player), 40f, 55f);
+        Assert.Equal(100f, Health(bystander));
+
+        GameObject beam = Host.Prefab("LaserBeam");
+        beam.AddComponent<LineRenderer>();
+        LaserBeam laser = beam.AddComponent<LaserBeam>();
+        laser.damage = 10f;
+        laser.maxLifeTime = 2f;
+        laser.hitEffectPrefab = Host.Prefab("Hit");
+        float health = Health(player);
+        GameObject second = missile.Spawn(new Vector3(8, 0, -8), Quaternion.identity);
+        beam.Spawn(new Vector3(4, 0, 0), Quaternion.LookRotation(Vector3.right));
+        Host.Run(3f);
+        Assert.Equal(health, Health(player));
+        Assert.InRange(second.transform.position.z, -1f, 1f);
+    }
+
+    // The older railgun's ray pierces the units on it; the older laser beam burns the first thing
+    // it meets once every hetEverySeconds while it lasts, and nothing through a ForceField shield.
+    [Fact]
+    public void OldRailgunPiercesAndLaserBeamBurnsInTicks()
+    {
+        GameObject near = Unit(1, new Vector3(0, 0, 5));
+        GameObject far = Unit(1, new Vector3(0, 0, 9));
+        Host.Frames(3);
+
+        GameObject rail = Host.Prefab("Railgun");
+        rail.AddComponent<LineRenderer>();
+        RailgunBullet railgun = rail.AddComponent<RailgunBullet>();
+        railgun.damage = 30f;
+        railgun.maxHitCount = 3;
+        railgun.hitEffectPrefab = Host.Prefab("Hit");
+        rail.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Frames(4);
+        Assert.Equal(70f, Health(near), 3);
+        Assert.Equal(70f, Health(far), 3);
+
+        GameObject beam = Host.Prefab("LaserBeam");
+        beam.AddComponent<LineRenderer>();
+        LaserBeam laser = beam.AddComponent<LaserBeam>();
+        laser.damage = 10f;
+        laser.hetEverySeconds = 0.3f;
+        laser.hitEffectPrefab = Host.Prefab("Hit");
+        beam.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(1.5f);
+        Assert.Equal(30f, Health(near), 3);
+        Assert.Equal(70f, Health(far), 3);
+
+        GameObject shield = MatchSetup.Child(near, "Shield");
+        shield.tag = "ForceField";
+        shield.AddComponent<SphereCollider>().radius = 2f;
+        beam.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(1.5f);
+        Assert.Equal(30f, Health(near), 3);
+    }
+
+    // The shots' looks play out on their own: a spent shell is kicked out to its right a frame after
+    // it is thrown and goes back to the pool after its lifetime; a strike's fake rocket turns upward
+    // and climbs ever faster until its lifetime ends; a burst's targeting mark grows to its size and
+    // fills its ring over the burst's charge, then goes.
+    [Fact]
+    public void ShellFakeRocketAndTargetingMarkPlayOutAndGo()
+    {
+        GameObject shell = Host.Prefab("Shell");
+        shell.AddComponent<Rigidbody>().useGravity = false;
+        shell.AddComponent<ShellLifetime>().maxLifeTime = 1f;
+        GameObject rocket = Host.Prefab("FakeRocket");
+        rocket.AddComponent<FakeRocketFlyUp>().maxLifeTime = 2f;
+        GameObject turret = new GameObject("Special_1");
+        turret.SetActive(false);
+        ShooterSpecialBullet burst = turret.AddComponent<ShooterSpecialBullet>();
+        burst.prewarmTime = 1f;
+        burst.disableGeAfterPrewarm = true;
+        burst.graphicsEffect = MatchSetup.Child(turret, "Mark");
+        burst.graphicsEffect.SetActive(false);
+        TargetingSystemEffect mark = burst.graphicsEffect.AddComponent<TargetingSystemEffect>();
+        mark.expandTime = 0.5f;
+        mark.targetSize = 4f;
+        mark.indicator = MatchSetup.Add<Image>(mark.gameObject, "Ring");
+        turret.SetActive(true);
+        Host.Frame();
+
+        Rigidbody spent = shell.Spawn(Vector3.zero, Quaternion.LookRotation(Vector3.right)).GetComponent<Rigidbody>();
+        Transform climbing = rocket.Spawn(Vector3.zero, Quaternion.identity).transform;
+        burst.Shoot();
+        Host.Run(0.25f);
+        Assert.InRange(spent.velocity.y, 0.16f, 0.24f);
+        Assert.InRange(-spent.velocity.z, 0.16f, 0.24f);
+        Assert.Equal(2f, mark.transform.localScale.x, 3);
+        Assert.Equal(0.25f, mark.indicator.fillAmount, 3);
+        Host.Run(0.85f);
+        Assert.False(mark.gameObject.activeSelf);
+        Assert.InRange(mark.transform.localScale.x, 3.8f, 4f);
+        Assert.False(spent.gameObject.activeSelf);
+        Assert.Same(spent, shell.Spawn(Vector3.zero, Quaternion.identity).GetComponent<Rigidbody>());
+        Assert.Equal(Vector3.zero, spent.velocity);
+        // Speed 10 grows e-fold a second: about 10 (e^1.1 - 1) = 20 up by now, less the turn.
+        Assert.True(climbing.forward.y > 0.99f);
+        Assert.InRange(climbing.position.y, 18f, 20.5f);
+        Host.Run(1f);
+        Assert.False(climbing.gameObject.activeSelf);
+    }
+
     // ---- Job 13: specials and fields ----
 
     [Fact]
@@ -541,12 +718,7 @@ public class WeaponTests
     [Fact]
     public void SpecialButtonFiresItsAbilityThenWaitsOutItsCooldown()
     {
-        GameObject level = new GameObject("GameManager");
-        level.SetActive(false);
-        GameObject flash = MatchSetup.Child(level, "Flash");
-        flash.AddComponent<Image>();
-        level.AddComponent<GameManager>().screenFlash = flash.AddComponent<ScreenFlash>();
-        level.SetActive(true);
+        HudGameManager();
         SpecialButton(1);
         WeaponSpecialButtonHelper helper = SpecialButton(2);
         Match();
@@ -582,6 +754,90 @@ public class WeaponTests
         Assert.Equal(0ul, companion.GetComponent<NetworkAgent>().TeamId);
     }
 
+    // A healing hit shows its effect on the unit for the effect's time; a second hit while it shows
+    // starts its time again, and then it goes back to the pool.
+    [Fact]
+    public void HealingHitShowsItsEffectAndARepeatHitProlongsIt()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 5));
+        GameObject glow = Host.Prefab("HealGlow");
+        glow.AddComponent<HitEffect>().maxLifeTime = 5f;
+        enemy.AddComponent<SpecialBulletEffectApplyer>().healingEffectPrefab = glow;
+        Host.Frames(3);
+
+        BulletLaser laser = Beam<BulletLaser>(0f, 20f);
+        laser.specialEffect = Bullet.BulletSpecialEffect.Healing;
+        laser.specialEffectTime = 1f;
+        Shooter gun = Fire(laser, me, Vector3.forward);
+        Host.Frames(2);
+        HitEffect shown = enemy.GetComponentInChildren<HitEffect>();
+        Assert.NotNull(shown);
+        Host.Run(0.8f);
+        gun.StartFire();
+        gun.StopFire();
+        Host.Run(0.8f);
+        Assert.True(shown.gameObject.activeSelf);
+        Host.Run(0.4f);
+        Assert.False(shown.gameObject.activeSelf);
+        Assert.Same(shown.gameObject, glow.Spawn(Vector3.zero));
+    }
+
+    // The drone special sends out its batch half a second apart beside the barrel, on its owner's
+    // side, a drone for each ammo; once its owner has three drones it sends no more and shows the
+    // error.
+    [Fact]
+    public void DroneSpecialSendsItsBatchButNoMoreThanThreeDrones()
+    {
+        // The level's spawner, for the drones to know their owner; its match is not started.
+        MatchSetup.Spawner().enabled = false;
+        HudGameManager();
+        WeaponSpecialButtonHelper button = SpecialButton(1);
+        GameObject drone = MatchSetup.Character("Drone", 1, 50f);
+        drone.AddComponent<Ai>();
+        Host.RegisterResource("Drone", drone);
+        GameObject player = MatchSetup.Character("Player", 0, 100f);
+        player.GetComponent<CharacterStats>().healthBarPrefab = null;
+        player.AddComponent<PerksManager>();
+        player.AddComponent<PlayerController>();
+        GameObject special = MatchSetup.Child(player, "Special_1");
+        MatchSetup.Child(special, "BarrelEnd", new Vector3(0, 0, 3));
+        ShooterSpecialDrone launcher = special.AddComponent<ShooterSpecialDrone>();
+        launcher.spawnPrefab = drone;
+        launcher.startAmmo = 5;
+        launcher.spawnCount = 2;
+        launcher.regularCooldownTime = 1f;
+        PlayerController controls = Object.Instantiate(player).GetComponent<PlayerController>();
+        Host.Frames(3);
+
+        controls.WeaponSpecialFire(1);
+        Host.Frame();
+        Assert.Single(Object.FindObjectsOfType<Ai>());
+        Host.Run(0.6f);
+        Ai[] drones = Object.FindObjectsOfType<Ai>();
+        Assert.Equal(new Vector3(0, 0, 3), drones[0].transform.position);
+        Assert.Equal(new Vector3(0, 0, 4), drones[1].transform.position);
+        Assert.Equal(0ul, drones[1].GetComponent<NetworkAgent>().TeamId);
+        Assert.Equal("3", button.ammoText.text);
+
+        Host.Run(1f);
+        controls.WeaponSpecialFire(1);
+        Host.Run(0.6f);
+        Assert.Equal(3, Object.FindObjectsOfType<Ai>().Length);
+        Assert.Equal("2", button.ammoText.text);
+        Assert.True(button.errorSign.activeSelf);
+    }
+
+    static void HudGameManager()
+    {
+        GameObject level = new GameObject("GameManager");
+        level.SetActive(false);
+        GameObject flash = MatchSetup.Child(level, "Flash");
+        flash.AddComponent<Image>();
+        level.AddComponent<GameManager>().screenFlash = flash.AddComponent<ScreenFlash>();
+        level.SetActive(true);
+    }
+
     static WeaponSpecialButtonHelper SpecialButton(int num)
     {
         GameObject button = new GameObject("SpecialButton_" + num);
@@ -590,6 +846,7 @@ public class WeaponTests
         helper.ammoText = MatchSetup.Add<Text>(button, "Ammo");
         helper.cooldownImage = MatchSetup.Add<Image>(button, "Cooldown");
         helper.errorSign = MatchSetup.Child(button, "Error");
+        helper.errorSign.SetActive(false);
         button.SetActive(true);
         return helper;
     }
@@ -683,6 +940,40 @@ public class WeaponTests
 
         Assert.Equal(100f, Health(enemy));
         Assert.True(shield.transform.localScale.x < 0.9f);
+    }
+
+    // A networked shield grows back at 0.2 a second once no hit has come for timeUntillRegen, and
+    // at the end of its lifetime it shrinks away over half a second and lets bullets through.
+    [Fact]
+    public void NetworkedShieldRegrowsAfterAQuietSpellAndCollapsesAtItsEnd()
+    {
+        GameObject me = Unit(0, Vector3.zero);
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10));
+        GameObject shield = MatchSetup.Child(enemy, "ForceField");
+        shield.SetActive(false);
+        shield.layer = 22;
+        shield.AddComponent<SphereCollider>().radius = 3f;
+        shield.AddComponent<MeshRenderer>();
+        ForceFieldNetworked field = shield.AddComponent<ForceFieldNetworked>();
+        field.maxLifeTime = 4f;
+        field.timeUntillRegen = 2f;
+        shield.SetActive(true);
+        Host.Run(0.5f);
+
+        // A hit of 120 takes 60 / 360 of the shield; it grows back from 2 s after the hit.
+        Fire(Beam<BulletLaser>(120f, 20f), me, Vector3.forward);
+        NetworkAgent agent = enemy.GetComponent<NetworkAgent>();
+        Host.Run(1.5f);
+        Assert.Equal(5f / 6f, agent.ForceFieldScale, 3);
+        Host.Run(1f);
+        Assert.Equal(5f / 6f + 0.1f, agent.ForceFieldScale, 2);
+        // Full by 3.3 s, then halfway through falling to nothing over the last half second of its
+        // 4 s, which began a few frames after it was switched on; off at the end until it grows back.
+        Host.Run(0.8f);
+        Assert.Equal(0.5f, agent.ForceFieldScale, 1);
+        Host.Run(0.25f);
+        Assert.False(shield.GetComponent<Collider>().enabled);
+        Assert.False(shield.GetComponent<MeshRenderer>().enabled);
     }
 
     [Fact]
@@ -795,9 +1086,11 @@ public class WeaponTests
         Assert.True(me.GetComponent<SearchableCharacter>().IsInvisible);
         Assert.False(enemy.GetComponent<SearchableCharacter>().IsInvisible);
         Assert.Same(invisible, body.sharedMaterial);
+        Assert.Equal(ShadowCastingMode.Off, body.shadowCastingMode);
         Host.Run(1f);
         Assert.False(me.GetComponent<SearchableCharacter>().IsInvisible);
         Assert.Same(paint, body.sharedMaterial);
+        Assert.Equal(ShadowCastingMode.On, body.shadowCastingMode);
     }
 
     // ---- Job 18: looks ----
@@ -829,6 +1122,32 @@ public class WeaponTests
         tank.AddComponent<DisableLaserSights>().DisableLS();
         Assert.False(sight.enabled);
         Assert.Equal(0.075f, line.startWidth);
+    }
+
+    // Without activateImmediately a unit's renderers are gathered over a few frames, one listed part
+    // a frame; the colour set chosen at its spawn is put on all of them once the gathering ends.
+    [Fact]
+    public void ColourSetChosenAtSpawnWaitsForTheRenderersToBeGathered()
+    {
+        Material mesh = new Material();
+        Host.RegisterResource("Materials/Mesh3", mesh);
+        Host.RegisterResource("Materials/Laser3", new Material());
+        PlayerPrefs.SetInt(ArmoryManager.matSetKey, 3);
+        GameObject tank = Unit(0, Vector3.zero);
+        tank.SetActive(false);
+        Material paint = new Material();
+        MeshRenderer hull = MatchSetup.Add<MeshRenderer>(tank, "Hull");
+        MeshRenderer tower = MatchSetup.Add<MeshRenderer>(tank, "Tower");
+        hull.sharedMaterial = tower.sharedMaterial = paint;
+        tank.AddComponent<MaterialManager>().renderers = new List<Transform> { hull.transform, tower.transform };
+        tank.SetActive(true);
+        tank.GetComponent<NetworkAgent>().SetMyMaterial();
+
+        Host.Frames(3);
+        Assert.Same(paint, hull.sharedMaterial);
+        Host.Frame();
+        Assert.Same(mesh, hull.sharedMaterial);
+        Assert.Same(mesh, tower.sharedMaterial);
     }
 
     [Fact]
