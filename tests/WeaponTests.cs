@@ -409,6 +409,32 @@ public class WeaponTests
         Assert.InRange(tracer.localPosition.z, 17f, 19.5f);
     }
 
+    // A sight reaches one unit past what it points at, or 30 units into the open; switching the
+    // sights off leaves the beams thin and still.
+    [Fact]
+    public void LaserSightReachesPastWhatItAimsAtUntilSwitchedOff()
+    {
+        GameObject gun = new GameObject("Gun");
+        LineRenderer line = MatchSetup.Add<LineRenderer>(gun, "Sight");
+        LaserSight sight = line.gameObject.AddComponent<LaserSight>();
+        gun.AddComponent<DisableLaserSights>();
+        Host.Frame();
+        Assert.Equal(new Vector3(0, 0, 30), line.GetPosition(1));
+
+        GameObject wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(0, 0, 10);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
+        Host.Frame();
+        Assert.Equal(new Vector3(0, 0, 10.5f), line.GetPosition(1));
+
+        gun.GetComponent<DisableLaserSights>().DisableLS();
+        wall.SetActive(false);
+        Host.Frame();
+        Assert.False(sight.enabled);
+        Assert.Equal(0.075f, line.startWidth);
+        Assert.Equal(new Vector3(0, 0, 10.5f), line.GetPosition(1));
+    }
+
     static GameObject Tracer()
     {
         GameObject tracer = Host.Prefab("Tracer");

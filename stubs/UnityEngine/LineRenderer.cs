@@ -22,6 +22,8 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 
+        public Vector3 GetPosition(int index) { return positions[index]; }
+
         public Gradient colorGradient
         {
             get { return gradient.Copy(); }
