@@ -94,8 +94,8 @@ public class SpecialBulletEffectApplyer : MonoBehaviour
         {
             return;
         }
-        // A repeat heal extends the existing effect instead of spawning another one.
-        if (spawnedHealingEffect == null)
+        // A repeat heal extends the effect still shown instead of spawning another one.
+        if (spawnedHealingEffect == null || !spawnedHealingEffect.activeSelf)
         {
             spawnedHealingEffect = healingEffectPrefab.Spawn(transform.position, Quaternion.Euler(0, Random.Range(0, 360), 0));
             spawnedHealingEffect.transform.SetParent(transform);
@@ -179,7 +179,7 @@ public class SpecialBulletEffectApplyer : MonoBehaviour
 
     private void Fire(float effectPower, float effectTime, ulong playerId)
     {
-        if (spawnedFireEffect == null)
+        if (spawnedFireEffect == null || !spawnedFireEffect.activeSelf)
         {
             spawnedFireEffect = fireEffectPrefab.Spawn(transform.position, Quaternion.identity); //rotation is to always match crosshair direction
             spawnedFireEffect.transform.SetParent(transform);

@@ -783,7 +783,7 @@ public class WeaponTests
     // A healing hit shows its effect on the unit for the effect's time; a second hit while it shows
     // starts its time again, and then it goes back to the pool.
     [Fact]
-    public void HealingHitShowsItsEffectAndARepeatHitProlongsIt()
+    public void HealingHitShowsItsEffectARepeatHitProlongsItAndALaterOneShowsItAgain()
     {
         GameObject me = Unit(0, Vector3.zero);
         GameObject enemy = Unit(1, new Vector3(0, 0, 5));
@@ -806,7 +806,12 @@ public class WeaponTests
         Assert.True(shown.gameObject.activeSelf);
         Host.Run(0.4f);
         Assert.False(shown.gameObject.activeSelf);
-        Assert.Same(shown.gameObject, glow.Spawn(Vector3.zero));
+
+        // A heal after the glow went back to its pool shows it again.
+        gun.StartFire();
+        gun.StopFire();
+        Host.Frames(2);
+        Assert.NotNull(enemy.GetComponentInChildren<HitEffect>());
     }
 
     // The drone special sends out its batch half a second apart beside the barrel, on its owner's
