@@ -68,6 +68,22 @@ public class SpecialBulletEffectApplyer : MonoBehaviour
         }
 
         StopAllCoroutines();
+
+        // Taken out of play while frozen, the character gets its speed back, and both effects can
+        // start again when it returns.
+        if (frostCorRunning)
+        {
+            if (isPlayer)
+            {
+                playerController.PlayerSpeed = playerController.MaxSpeed;
+            }
+            else
+            {
+                navMeshAgent.speed = ai.MaxSpeed;
+            }
+        }
+        frostCorRunning = false;
+        fireCorRunning = false;
     }
 
     public void ApplyEffect(Bullet.BulletSpecialEffect effectType, float effectPower, float effectTime, ulong playerId)

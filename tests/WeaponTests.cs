@@ -1057,6 +1057,34 @@ public class WeaponTests
         Assert.InRange((outside.transform.position - outsideStart).magnitude, 4.5f, 5.5f);
     }
 
+    // A character taken out of play while frozen comes back at full speed, and a later frost
+    // freezes it again until it thaws.
+    [Fact]
+    public void ACharacterDisabledWhileFrozenComesBackWholeAndFreezesAgain()
+    {
+        CrossPlatformInputManager.VirtualAxis axis = new CrossPlatformInputManager.VirtualAxis("Vertical");
+        CrossPlatformInputManager.RegisterVirtualAxis(axis);
+        axis.Update(1f);
+        GameObject unit = FrostTarget(Vector3.zero);
+        SpecialBulletEffectApplyer effects = unit.GetComponent<SpecialBulletEffectApplyer>();
+        Host.Frames(3);
+        effects.ApplyEffect(Bullet.BulletSpecialEffect.Frost, 1f, 5f, 0);
+        Host.Frame();
+        unit.SetActive(false);
+        unit.SetActive(true);
+        Vector3 start = unit.transform.position;
+        Host.Run(0.5f);
+        Assert.InRange((unit.transform.position - start).magnitude, 2f, 3f);
+
+        effects.ApplyEffect(Bullet.BulletSpecialEffect.Frost, 1f, 0.5f, 0);
+        start = unit.transform.position;
+        Host.Run(0.4f);
+        Assert.InRange((unit.transform.position - start).magnitude, 0f, 0.1f);
+        Host.Run(0.6f);
+        axis.Remove();
+        Assert.True((unit.transform.position - start).magnitude > 1f);
+    }
+
     // An enemy player, so that frost slows the player's own speed.
     static GameObject FrostTarget(Vector3 position)
     {
