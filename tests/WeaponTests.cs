@@ -435,6 +435,14 @@ public class WeaponTests
         Assert.Equal(new Vector3(0, 0, 10.5f), line.GetPosition(1));
     }
 
+    // An older bullet's prefab: its line and its own script.
+    static T OldBullet<T>(string name) where T : Component
+    {
+        GameObject prefab = Host.Prefab(name);
+        prefab.AddComponent<LineRenderer>();
+        return prefab.AddComponent<T>();
+    }
+
     static GameObject Tracer()
     {
         GameObject tracer = Host.Prefab("Tracer");
@@ -519,22 +527,18 @@ public class WeaponTests
         Host.Frames(3);
         target.GetComponent<CharacterStats>().aEn = 0.5f;
 
-        GameObject rifle = Host.Prefab("RifleBullet");
-        rifle.AddComponent<LineRenderer>();
-        RifleBullet rifleBullet = rifle.AddComponent<RifleBullet>();
+        RifleBullet rifleBullet = OldBullet<RifleBullet>("RifleBullet");
         rifleBullet.damage = 20f;
         rifleBullet.hitEffectPrefab = Host.Prefab("Hit");
-        rifle.Spawn(Vector3.zero, Quaternion.identity);
+        rifleBullet.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Frames(2);
         Assert.Equal(80f, Health(target), 3);
 
-        GameObject bolt = Host.Prefab("Lightning");
-        bolt.AddComponent<LineRenderer>();
-        Lightning lightning = bolt.AddComponent<Lightning>();
+        Lightning lightning = OldBullet<Lightning>("Lightning");
         lightning.damage = 20f;
         lightning.maxHitDistance = 30f;
         lightning.hitEffectPrefab = Host.Prefab("Hit");
-        bolt.Spawn(Vector3.zero, Quaternion.identity);
+        lightning.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Frames(2);
         Assert.Equal(70f, Health(target), 3);
     }
@@ -615,15 +619,13 @@ public class WeaponTests
         Assert.InRange(Health(player), 40f, 55f);
         Assert.Equal(100f, Health(bystander));
 
-        GameObject beam = Host.Prefab("LaserBeam");
-        beam.AddComponent<LineRenderer>();
-        LaserBeam laser = beam.AddComponent<LaserBeam>();
+        LaserBeam laser = OldBullet<LaserBeam>("LaserBeam");
         laser.damage = 10f;
         laser.maxLifeTime = 2f;
         laser.hitEffectPrefab = Host.Prefab("Hit");
         float health = Health(player);
         GameObject second = missile.Spawn(new Vector3(8, 0, -8), Quaternion.identity);
-        beam.Spawn(new Vector3(4, 0, 0), Quaternion.LookRotation(Vector3.right));
+        laser.gameObject.Spawn(new Vector3(4, 0, 0), Quaternion.LookRotation(Vector3.right));
         Host.Run(3f);
         Assert.Equal(health, Health(player));
         Assert.InRange(second.transform.position.z, -1f, 1f);
@@ -638,24 +640,20 @@ public class WeaponTests
         GameObject far = Unit(1, new Vector3(0, 0, 9));
         Host.Frames(3);
 
-        GameObject rail = Host.Prefab("Railgun");
-        rail.AddComponent<LineRenderer>();
-        RailgunBullet railgun = rail.AddComponent<RailgunBullet>();
+        RailgunBullet railgun = OldBullet<RailgunBullet>("Railgun");
         railgun.damage = 30f;
         railgun.maxHitCount = 3;
         railgun.hitEffectPrefab = Host.Prefab("Hit");
-        rail.Spawn(Vector3.zero, Quaternion.identity);
+        railgun.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Frames(4);
         Assert.Equal(70f, Health(near), 3);
         Assert.Equal(70f, Health(far), 3);
 
-        GameObject beam = Host.Prefab("LaserBeam");
-        beam.AddComponent<LineRenderer>();
-        LaserBeam laser = beam.AddComponent<LaserBeam>();
+        LaserBeam laser = OldBullet<LaserBeam>("LaserBeam");
         laser.damage = 10f;
         laser.hetEverySeconds = 0.3f;
         laser.hitEffectPrefab = Host.Prefab("Hit");
-        beam.Spawn(Vector3.zero, Quaternion.identity);
+        laser.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Run(1.5f);
         Assert.Equal(30f, Health(near), 3);
         Assert.Equal(70f, Health(far), 3);
@@ -663,7 +661,7 @@ public class WeaponTests
         GameObject shield = MatchSetup.Child(near, "Shield");
         shield.tag = "ForceField";
         shield.AddComponent<SphereCollider>().radius = 2f;
-        beam.Spawn(Vector3.zero, Quaternion.identity);
+        laser.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Run(1.5f);
         Assert.Equal(30f, Health(near), 3);
     }
