@@ -178,9 +178,9 @@ public class HealthSliderHover : HealthSlider
 			}
 			else
 			{
-				// A hit during a running Show restarts its timer at full alpha instead of starting
-				// a second coroutine.
-				canvasGroup.alpha = 1;
+				// A hit during a running Show restarts its timer at the bar's visible alpha instead
+				// of starting a second coroutine.
+				canvasGroup.alpha = maxAlpha;
 				lifeTime = 0;
 				return;
 			}

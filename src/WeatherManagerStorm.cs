@@ -21,7 +21,8 @@ public class WeatherManagerStorm : MonoBehaviour {
 
 	void OnEnable()
 	{
-		// Base intensity is read once on enable and restored after each burst.
+		// Base intensity is read once on enable and restored after each burst and
+		// on disable, so a disable mid-flash leaves no flash behind as the next base.
 		effectOffLightPower = mainGameLight.intensity;
 		StartCoroutine( StormEffectCor() );
 	}
@@ -29,6 +30,7 @@ public class WeatherManagerStorm : MonoBehaviour {
 	void OnDisable()
 	{
 		StopAllCoroutines();
+		mainGameLight.intensity = effectOffLightPower;
 	}
 
 	float GetNextRainTime()

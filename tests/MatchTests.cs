@@ -510,6 +510,13 @@ public class MatchTests
         Assert.InRange(hover.GetComponent<CanvasGroup>().alpha, 0.6f, 0.9f);
         Host.Run(0.5f);
         Assert.False(hover.gameObject.activeSelf);
+
+        // A hidden enemy's bar stays unseen through repeated hits.
+        hover.SetInvisible(true);
+        enemy.GetComponent<CharacterStats>().TakeDamage(5f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
+        Host.Frames(3);
+        enemy.GetComponent<CharacterStats>().TakeDamage(5f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
+        Assert.Equal(0f, hover.GetComponent<CanvasGroup>().alpha);
     }
 
     [Fact]
@@ -723,8 +730,10 @@ public class MatchTests
         joystick.OnDrag(new PointerEventData(null) { position = new Vector2(1900f, 200f) });
         Host.Run(2f);
         Assert.True(Vector3.Distance(view.position + new Vector3(2.5f, 0f, 0f), cam.position) < 0.05f);
+        Assert.Equal(1f, CrossPlatformInputManager.GetAxis("AimHorizontal"), 3);
         joystick.OnPointerUp(new PointerEventData(null));
         Host.Run(2f);
+        Assert.Equal(0f, CrossPlatformInputManager.GetAxis("AimHorizontal"));
         Assert.True(Vector3.Distance(view.position, cam.position) < 0.05f);
     }
 

@@ -1266,6 +1266,13 @@ public class WeaponTests
         Assert.True(brightest > 5f);
         Host.Run(2f);
         Assert.Equal(1f, light.intensity, 2);
+
+        // Switched off mid-flash, the storm puts the light back to its base.
+        for (int i = 0; i < 600 && light.intensity < 2f; i++)
+            Host.Frame();
+        Assert.True(light.intensity > 2f);
+        storm.enabled = false;
+        Assert.Equal(1f, light.intensity, 2);
     }
 
     [Fact]
