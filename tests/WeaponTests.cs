@@ -948,17 +948,23 @@ public class WeaponTests
         Assert.Equal(1ul, inside.GetComponent<NetworkAgent>().TeamIdAi);
     }
 
+    // A switched-off networked shield of radius 3 on the shield layer, as its character's child.
+    static ForceFieldNetworked NetworkedShield(GameObject character)
+    {
+        GameObject shield = MatchSetup.Child(character, "ForceField");
+        shield.SetActive(false);
+        shield.layer = 22;
+        shield.AddComponent<SphereCollider>().radius = 3f;
+        shield.AddComponent<MeshRenderer>();
+        return shield.AddComponent<ForceFieldNetworked>();
+    }
+
     [Fact]
     public void ForceFieldIsUpAtSpawnAndTakesTheHitInsteadOfItsCharacter()
     {
         GameObject me = Unit(0, Vector3.zero);
         GameObject enemy = Unit(1, new Vector3(0, 0, 10));
-        GameObject shield = MatchSetup.Child(enemy, "ForceField");
-        shield.SetActive(false);
-        shield.layer = 22;
-        shield.AddComponent<SphereCollider>().radius = 3f;
-        shield.AddComponent<MeshRenderer>();
-        shield.AddComponent<ForceFieldNetworked>();
+        GameObject shield = NetworkedShield(enemy).gameObject;
         enemy.GetComponent<ComponentFinder>().forceField = shield.transform;
         shield.SetActive(true);
         Host.Run(0.5f);
@@ -978,12 +984,8 @@ public class WeaponTests
     {
         GameObject me = Unit(0, Vector3.zero);
         GameObject enemy = Unit(1, new Vector3(0, 0, 10));
-        GameObject shield = MatchSetup.Child(enemy, "ForceField");
-        shield.SetActive(false);
-        shield.layer = 22;
-        shield.AddComponent<SphereCollider>().radius = 3f;
-        shield.AddComponent<MeshRenderer>();
-        ForceFieldNetworked field = shield.AddComponent<ForceFieldNetworked>();
+        ForceFieldNetworked field = NetworkedShield(enemy);
+        GameObject shield = field.gameObject;
         field.maxLifeTime = 4f;
         field.timeUntillRegen = 2f;
         shield.SetActive(true);
