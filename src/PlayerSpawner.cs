@@ -392,7 +392,7 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 
 	public void ChangeServerScene()
 	{	
-		if (Networking.PrimarySocket.IsServer)
+		if (Networking.PrimarySocket == null || Networking.PrimarySocket.IsServer)
 		{
 			sceneName = PlayerPrefs.GetString("Selected_scene");
 			SceneLoader.LoadLevel(sceneName);

@@ -45,6 +45,7 @@ public class UISingleScreenBase : MonoBehaviour
 
         ActionsOnActivation();
 
+        StopAllCoroutines();
         StartCoroutine(ActivateScreenCor());
 	}
 
@@ -61,10 +62,10 @@ public class UISingleScreenBase : MonoBehaviour
         ActionsOnDeactivation();
         
         // The flag is cleared before the fade, so a new ActivateScreen during the fade-out is
-        // accepted. Its own fade-in then competes with the fade-out, which disables the object
-        // when it ends.
+        // accepted, and it ends the fade-out before its own fade-in.
         screenActivated = false;
 
+        StopAllCoroutines();
         StartCoroutine(DeactivateScreenCor());
 	}
 

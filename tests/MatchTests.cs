@@ -617,8 +617,9 @@ public class MatchTests
     // ---- Job 15: match end and pause ----
 
     [Fact]
-    public void PlayerDeathShowsTheRespawnsLeftThenGameOverWithTheReward()
+    public void PlayerDeathShowsTheRespawnsLeftThenGameOverWithTheRewardAndTheRestartLoadsTheLevelAgain()
     {
+        PlayerPrefs.SetString("Selected_scene", "level3");
         Play();
         GameObject enemy = Spawn(Enemy(), new Vector3(0f, 0f, 20f));
         Host.Run(0.5f);
@@ -643,6 +644,27 @@ public class MatchTests
         Assert.Equal("100", rewardText.text);
         Assert.True(restartButton.activeSelf);
         Assert.Equal(100, CrystalsManager.GetExperienceCount());
+
+        PlayerSpawner lost = spawner;
+        new GameObject("HudButtons").AddComponent<ButtonsListener>().ChangeServerScene();
+        Host.Frames(3);
+        Assert.True(lost == null);
+        Assert.NotNull(spawner.OwnerPlayer);
+        Assert.True(hud.ScreenActivated);
+    }
+
+    [Fact]
+    public void AScreenShownAgainDuringItsFadeOutStaysShown()
+    {
+        Play();
+        game.ChangeMode(UIScreen.UIScreenType.GamePauseUI);
+        Host.Run(0.1f);
+        game.ChangeMode(UIScreen.UIScreenType.GameUI);
+        Host.Run(0.5f);
+
+        Assert.True(hud.ScreenActivated);
+        Assert.True(hud.gameObject.activeInHierarchy);
+        Assert.Equal(1f, hud.GetComponent<CanvasGroup>().alpha);
     }
 
     [Fact]
