@@ -141,6 +141,7 @@ static class Program
         camera.AddComponent<AudioSource>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("AdManager").AddComponent<AdManager>();
+        new GameObject("RemoteSettings").AddComponent<RemoteSettingsManager>();
 
         // The canvas stays inactive while it is filled, so that its objects wake up together as
         // a loaded scene's do.

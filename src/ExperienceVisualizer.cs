@@ -91,8 +91,8 @@ public class ExperienceVisualizer : MonoBehaviour
         currentExperince = (currentExperince > maxExperience)? maxExperience : currentExperince;
         currentLevel = GetLevelInstance();
         UpdateVisualisation(true); // Initial values setup
-        // Set after UpdateVisualisation, yet the instance getter has already assigned _instance,
-        // so static calls made during setup still reach this object.
+        // Set after UpdateVisualisation. The instance getter has already assigned _instance, so
+        // static calls made during setup still reach this object, and show nothing until here.
         componentsFound = true;
         if (expSlider != null){
             sliderImage = expSlider.GetComponentInChildren<Image>();
@@ -282,6 +282,9 @@ public class ExperienceVisualizer : MonoBehaviour
 
     private void UpdateExperienceVisualisationInstance(int _currentExperience, bool _localData = true)
     {
+        // The count saved by GenerateExpTable during setup is shown by FindComponents itself.
+        if (!componentsFound)
+            return;
         // The gain is measured against the stored value before it is clamped, so it may still
         // count experience past the cap.
         bonusExperiance = _currentExperience - currentExperince;

@@ -23,7 +23,7 @@ public class EconomyTests
     public EconomyTests()
     {
         Host.Reset();
-        RemoteSettingsManager.appVersion = 0;
+        RemoteSettingsFile(null);
         Host.RegisterScene("menu", BuildMenu);
     }
 
@@ -35,6 +35,7 @@ public class EconomyTests
     void BuildMenu()
     {
         new GameObject("EventSystem");
+        new GameObject("RemoteSettings").AddComponent<RemoteSettingsManager>();
         GameObject root = new GameObject("Canvas");
         root.SetActive(false);
         Transform canvas = root.transform;
@@ -177,15 +178,23 @@ public class EconomyTests
     }
 
     [Fact]
-    public void SavedProgressionConstantsBuildTheLevelTable()
+    public void NewRemoteProgressionConstantsRebuildTheLevelTableKeepingThePlayersLevel()
     {
-        PlayerPrefs.SetString(RemoteSettingsManager.progrConstCountK, B64X.Encrypt("1000", CrystalsManager.expPswd));
-        PlayerPrefs.SetString(RemoteSettingsManager.progrConstSpeedK, B64X.Encrypt(1.2f.ToString(), CrystalsManager.expPswd));
         Load();
-        CrystalsManager.ChangeExperienceCount(2500);
+        CrystalsManager.ChangeExperienceCount(7700);
+        Host.Run(2f);
+        RemoteSettingsFile("progrConstCount=1000\nprogrConstSpeed=1.2");
+        Load();
 
+        Assert.Equal(1600, CrystalsManager.GetExperienceCount());
+        Assert.Equal("2", rankText.text);
+        Assert.Equal("600/1200", xpText.text);
+        Assert.False(levelNotice.transform.parent.gameObject.activeSelf);
+        Assert.False(popUp.activeSelf);
+        CrystalsManager.ChangeExperienceCount(900);
         Assert.Equal("3", rankText.text);
         Assert.Equal("300/1440", xpText.text);
+        Assert.Equal("+900", bonusText.text);
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,6 +27,18 @@ static class MatchSetup
         go.transform.SetParent(parent);
         go.AddComponent<RectTransform>();
         return go.AddComponent<T>();
+    }
+
+    // The remote settings that the stand-in reads, RemoteSettings.txt beside the PlayerPrefs file;
+    // null removes them.
+    public static void RemoteSettingsFile(string text)
+    {
+        string prefsPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt";
+        string path = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(prefsPath)), "RemoteSettings.txt");
+        if (text == null)
+            File.Delete(path);
+        else
+            File.WriteAllText(path, text);
     }
 
     // What every level has for PlayerSpawner to read the player's rank from.

@@ -27,8 +27,8 @@ public class MenuTests
         PlayGamesPlatform.Instance.SignOut();
         GooglePGSHelper.ShowLeaderboardAfterLogin = false;
         GooglePGSHelper.SaveAfterLogin = false;
-        RemoteSettingsManager.appVersion = 0;
         RemoteSettingsManager.versionChecked = false;
+        RemoteSettingsFile(null);
         Host.RegisterScene("menu", BuildMenu);
     }
 
@@ -66,6 +66,7 @@ public class MenuTests
         camera.AddComponent<AudioSource>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("AdManager").AddComponent<AdManager>();
+        new GameObject("RemoteSettings").AddComponent<RemoteSettingsManager>();
 
         GameObject root = new GameObject("Canvas");
         root.SetActive(false);
@@ -195,11 +196,11 @@ public class MenuTests
     [Fact]
     public void NewerAppVersionShowsUpdateDialogOnce()
     {
-        RemoteSettingsManager.appVersion = PlayerSpawner.currentAppVersion;
+        RemoteSettingsFile("appVersion=" + PlayerSpawner.currentAppVersion);
         LoadMenu();
         Assert.False(menu.updateDialogPanel.ScreenActivated);
 
-        RemoteSettingsManager.appVersion = PlayerSpawner.currentAppVersion + 1;
+        RemoteSettingsFile("appVersion=" + (PlayerSpawner.currentAppVersion + 1));
         LoadMenu();
         Assert.True(menu.updateDialogPanel.ScreenActivated);
         Assert.Equal("A new version of the game is out. Update now?", updateText.text);
