@@ -120,9 +120,52 @@ static class Program
 
     static UISingleScreenBase Panel(string name, string text)
     {
-        UISingleScreenBase panel = Ui<CanvasGroup>(name, canvas).gameObject.AddComponent<UISingleScreenBase>();
+        return Panel<UISingleScreenBase>(name, text);
+    }
+
+    static T Panel<T>(string name, string text) where T : UISingleScreenBase
+    {
+        T panel = Ui<CanvasGroup>(name, canvas).gameObject.AddComponent<T>();
         Label(name + "Text", panel.transform, text);
         return panel;
+    }
+
+    // A tier of the experience shop: its button, with the rank it gives and its price.
+    static ExpBonusButton ExpTier(int tier, int price, int level, Transform parent)
+    {
+        GameObject button = Ui<Image>("ExpTier" + tier + "Button", parent).gameObject;
+        button.AddComponent<Button>();
+        return new ExpBonusButton
+        {
+            tier = tier,
+            price = price,
+            level = level,
+            bonusButton = button,
+            bonusCountText = Label("ExpTier" + tier + "RankText", button.transform, "Rank"),
+            priceText = Label("ExpTier" + tier + "PriceText", button.transform, "")
+        };
+    }
+
+    // The menu's demo: the spawner with the tank that the menu camera follows.
+    static void BuildDemo(GameObject camera)
+    {
+        new GameObject("PlayerSpawnPosPVE");
+        GameObject tank = Host.Prefab("DemoTank");
+        ComponentFinder parts = tank.AddComponent<ComponentFinder>();
+        parts.cameraPosThirdPerson = new GameObject("CameraPosThirdPerson").transform;
+        parts.cameraPosThirdPerson.SetParent(tank.transform);
+        parts.cameraPosTwinStick = new GameObject("CameraPosTwinStick").transform;
+        parts.cameraPosTwinStick.SetParent(new GameObject("CameraRig").transform);
+        parts.cameraPosTwinStick.parent.SetParent(tank.transform);
+        PlayerSpawner spawner = new GameObject("PlayerSpawner").AddComponent<PlayerSpawner>();
+        spawner.directorDemo = Host.Prefab("DirectorDemo");
+        spawner.directorDemo.tag = "Director";
+        spawner.directorDemo.AddComponent<Director>();
+        spawner.models = new[] { tank };
+        spawner.playerModel = 1;
+
+        new GameObject("AudioListener").AddComponent<AudioListener>().transform.SetParent(camera.transform);
+        camera.AddComponent<CameraMenu>().armoryCameraPosition = new GameObject("ArmoryCameraPosition").transform;
     }
 
     static void ChangeModeButton(string name, Transform parent, UIScreen.UIScreenType type, string gameMode)
@@ -142,6 +185,7 @@ static class Program
         new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("AdManager").AddComponent<AdManager>();
         new GameObject("RemoteSettings").AddComponent<RemoteSettingsManager>();
+        new GameObject("PurchaseManager").AddComponent<CompleteProject.PurchasesManager>();
 
         // The canvas stays inactive while it is filled, so that its objects wake up together as
         // a loaded scene's do.
@@ -163,8 +207,10 @@ static class Program
 
         Transform main = MakeScreen<UIScreenSimple>(UIScreen.UIScreenType.MenuMainUI).transform;
         ChangeModeButton("SinglePlayerButton", main, UIScreen.UIScreenType.MenuLevelsListUI, "single");
-        ChangeModeButton("CoopButton", main, UIScreen.UIScreenType.MenuLevelsListUI, "PVE");
+        ChangeModeButton("MultiplayerButton", main, UIScreen.UIScreenType.MenuMultiplayerUI, null);
+        ChangeModeButton("ArmoryButton", main, UIScreen.UIScreenType.MenuArmoryUI, null);
         ChangeModeButton("SettingsButton", main, UIScreen.UIScreenType.MenuSettingsUI, null);
+        ButtonTo("GetExpButton", main, menu.ShowGetExpScreen);
         ButtonTo("LeaderboardButton", main, menu.ShowLeaderboard);
         ButtonTo("CloudSaveButton", main, menu.SaveGameInCloud);
         ButtonTo("RateButton", main, menu.Rate);
@@ -186,6 +232,44 @@ static class Program
         settings.gpSignedInPanel = Ui("SignedInPanel", gpPanels).gameObject;
         ButtonTo("SignOutButton", settings.gpSignedInPanel.transform, listener.GPsignOut);
         ButtonTo("SyncButton", settings.gpSignedInPanel.transform, listener.Synchronise);
+        ChangeModeButton("TutorialButton", settings.transform, UIScreen.UIScreenType.MenuTutorialUI, null);
+        UISingleScreenControlsSettings controls = Panel<UISingleScreenControlsSettings>("ControlsSettingsPanel", "ControlsSettingsText");
+        ButtonTo("ControlsButton", settings.transform, () => { controls.Localize(); controls.ActivateScreen(); });
+        RectTransform borders = Ui("ControlsBorders", controls.transform).GetComponent<RectTransform>();
+        borders.sizeDelta = new Vector2(800f, 480f);
+        foreach (string control in new[] { "MoveStick", "AimStick" })
+            Ui<ControlElementVisualizer>(control, borders).borders = borders;
+
+        UIScreenTutorial tutorial = MakeScreen<UIScreenTutorial>(UIScreen.UIScreenType.MenuTutorialUI);
+        TutorialUIManager pages = Ui<TutorialUIManager>("Tutorial", tutorial.transform);
+        pages.tutorialPages = new[] { Label("TutorialPage1", pages.transform, "1/2").gameObject, Label("TutorialPage2", pages.transform, "2/2").gameObject };
+
+        UIScreenArmory armory = MakeScreen<UIScreenArmory>(UIScreen.UIScreenType.MenuArmoryUI);
+        armory.armoryManager = armory.gameObject.AddComponent<ArmoryManager>();
+        EquipmentSetManager sets = armory.gameObject.AddComponent<EquipmentSetManager>();
+        ToggleGroup setsGroup = Ui<ToggleGroup>("EquipmentSets", armory.transform);
+        Toggle[] setToggles = new Toggle[3];
+        for (int i = 0; i < 3; i++)
+        {
+            setToggles[i] = Ui<Toggle>("Set" + (i + 1) + "Toggle", setsGroup.transform);
+            setToggles[i].isOn = i == 0;
+            setToggles[i].group = setsGroup;
+            Label("Set" + (i + 1) + "Text", setToggles[i].transform, "");
+        }
+        sets.toggleSet0 = setToggles[0];
+        sets.toggleSet1 = setToggles[1];
+        sets.toggleSet2 = setToggles[2];
+        PriceHelper price = Ui<Text>("CrystalsPackPriceText", armory.transform).gameObject.AddComponent<PriceHelper>();
+        price.PurchaseManager = GameObject.Find("PurchaseManager");
+        price.productId = "crystals_pack";
+
+        UIScreenMultiplayer multiplayer = MakeScreen<UIScreenMultiplayer>(UIScreen.UIScreenType.MenuMultiplayerUI);
+        // The tamper check's values are the scene's, not the scripts': Unity leaves them empty.
+        multiplayer.NetworkDNSDataRequest = multiplayer.NetworkDNSData = multiplayer.NetworkHTTPData = "";
+        multiplayer.hackedPanel = Panel("HackedPanel", "HackedText");
+        ChangeModeButton("CoopButton", multiplayer.transform, UIScreen.UIScreenType.MenuLevelsListUI, "PVE");
+        ChangeModeButton("DeathmatchButton", multiplayer.transform, UIScreen.UIScreenType.MenuLevelsListUI, "PVP");
+        ChangeModeButton("AssaultButton", multiplayer.transform, UIScreen.UIScreenType.MenuLevelsListUI, "Assault");
 
         Transform login = MakeScreen<UIScreenSimple>(UIScreen.UIScreenType.MenuLoginUI).transform;
         Label("LoginText", login, "LoginText");
@@ -200,7 +284,9 @@ static class Program
         menu.myClientDepricatedPanel = Panel("ClientOutdatedPanel", "ClientOutdatedText");
         menu.serverDepricatedPanel = Panel("ServerOutdatedPanel", "ServerOutdatedText");
         menu.updateDialogPanel = Panel("UpdateDialogPanel", "UpdateDialogText");
-        menu.getExpPanel = Panel("GetExpPanel", "GetExpText");
+        UISingleScreenExpShop expShop = Panel<UISingleScreenExpShop>("GetExpPanel", "GetExpText");
+        expShop.expBonusButtons = new[] { ExpTier(1, 1, 4, expShop.transform), ExpTier(3, 5, 9, expShop.transform) };
+        menu.getExpPanel = expShop;
         menu.exitDialogPanel = Panel("ExitDialogPanel", "ExitDialogText");
         ButtonTo("ExitYesButton", menu.exitDialogPanel.transform, menu.Exit);
         ButtonTo("ExitNoButton", menu.exitDialogPanel.transform, menu.exitDialogPanel.DeactivateScreen);
@@ -236,5 +322,7 @@ static class Program
 
         Ui<CanvasGroup>("SplashScreen", canvas).gameObject.AddComponent<SplashScreenVisualisation>();
         root.SetActive(true);
+        // The spawner reads the rank, and the camera the spawner, when they wake.
+        BuildDemo(camera);
     }
 }

@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.UI.Toggle: isOn, which raises onValueChanged with the new value when it changes.
+// Stands in for UnityEngine.UI.Toggle: isOn, which raises onValueChanged with the new value when it changes,
+// and its group.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -9,15 +10,33 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool on;
+        ToggleGroup toggleGroup;
+
+        public ToggleGroup group
+        {
+            get { return toggleGroup; }
+            set
+            {
+                toggleGroup = value;
+                value.toggles.Add(this);
+            }
+        }
 
         public bool isOn
         {
             get { return on; }
             set
             {
-                if (on == value)
+                if (on == value || (!value && toggleGroup != null))
                     return;
                 on = value;
+                if (on && toggleGroup != null)
+                    foreach (Toggle other in toggleGroup.toggles)
+                        if (other != this && other.on)
+                        {
+                            other.on = false;
+                            other.onValueChanged.Invoke(false);
+                        }
                 onValueChanged.Invoke(on);
             }
         }
