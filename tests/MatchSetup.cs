@@ -29,12 +29,17 @@ static class MatchSetup
         return go.AddComponent<T>();
     }
 
-    // The remote settings that the stand-in reads, RemoteSettings.txt beside the PlayerPrefs file;
-    // null removes them.
-    public static void RemoteSettingsFile(string text)
+    // A file that a stand-in keeps beside the PlayerPrefs file.
+    public static string BesidePlayerPrefs(string fileName)
     {
         string prefsPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt";
-        string path = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(prefsPath)), "RemoteSettings.txt");
+        return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(prefsPath)), fileName);
+    }
+
+    // The remote settings that the stand-in reads, RemoteSettings.txt; null removes them.
+    public static void RemoteSettingsFile(string text)
+    {
+        string path = BesidePlayerPrefs("RemoteSettings.txt");
         if (text == null)
             File.Delete(path);
         else

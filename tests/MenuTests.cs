@@ -371,8 +371,7 @@ public class MenuTests
     [Fact]
     public void CloudSaveKeepsTheRankForTheNextSignIn()
     {
-        string prefsPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt";
-        File.Delete(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(prefsPath)), "CloudSave-rank.dat"));
+        File.Delete(BesidePlayerPrefs("CloudSave-rank.dat"));
         LoadMenu();
         int rankFive = ExperienceVisualizer.GetExpCount(5f);
         CrystalsManager.SetExperienceCount(rankFive);

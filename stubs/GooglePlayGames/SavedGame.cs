@@ -49,14 +49,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     {
         public string Filename { get; set; }
 
-        public string Path
-        {
-            get
-            {
-                string prefsPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt";
-                return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(prefsPath)), "CloudSave-" + Filename + ".dat");
-            }
-        }
+        public string Path { get { return UnityEngine.PlayerPrefs.Beside("CloudSave-" + Filename + ".dat"); } }
     }
 
     class LocalSavedGameClient : ISavedGameClient

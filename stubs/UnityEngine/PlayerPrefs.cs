@@ -12,6 +12,12 @@ namespace UnityEngine
 
         static string Path { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt"; } }
 
+        // A file of the other stand-ins, kept in the PlayerPrefs file's folder.
+        internal static string Beside(string fileName)
+        {
+            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path)), fileName);
+        }
+
         // One entry a line: kind (i or s), key and value, tab separated, with \, tab and newline escaped.
         static Dictionary<string, object> Prefs
         {

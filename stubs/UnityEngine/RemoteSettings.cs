@@ -1,6 +1,5 @@
 // Stands in for UnityEngine.RemoteSettings, the values that Unity's remote settings service gives:
 // a plain key=value file beside the PlayerPrefs file, RemoteSettings.txt; a key it lacks gives the default.
-using System;
 using System.Globalization;
 using System.IO;
 
@@ -8,14 +7,7 @@ namespace UnityEngine
 {
     public static class RemoteSettings
     {
-        static string Path
-        {
-            get
-            {
-                string prefsPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH") ?? "PlayerPrefs.txt";
-                return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(prefsPath)), "RemoteSettings.txt");
-            }
-        }
+        static string Path { get { return PlayerPrefs.Beside("RemoteSettings.txt"); } }
 
         static string Get(string key)
         {
