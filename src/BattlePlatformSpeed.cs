@@ -147,12 +147,9 @@ public class BattlePlatformSpeed : MonoBehaviour {
         // Control movement part animation if exist
         if (animator != null) {
             if (animMultipleStates) {
-                // With the blend-tree mode, speeds below 1.01 snap to 0.99 so the idle value is
-                // constant.
-                if (linearSpeed < 1.01f) {
-                    linearSpeed = 0.99f;
-                }
-                animator.SetFloat (speedId, linearSpeed * coefficient);
+                // With the blend-tree mode, speeds below 1.01 give the animator 0.99 so the idle
+                // value is constant; the tracks and dust still get the real speed.
+                animator.SetFloat (speedId, (linearSpeed < 1.01f ? 0.99f : linearSpeed) * coefficient);
             } else {
                 animator.speed = linearSpeed * coefficient;
             }
@@ -179,14 +176,14 @@ public class BattlePlatformSpeed : MonoBehaviour {
 
 	IEnumerator DisableMoveParticles ()
 	{
-		// Shares checkSpeedCurTime with CheckSpeedCor, so each one resets the other's timer.
-		checkSpeedCurTime = 0;
-		while(checkSpeedCurTime < checkSpeedCdTime)
+		float disableTime = 0;
+		while(disableTime < checkSpeedCdTime)
 		{
-			checkSpeedCurTime += Time.deltaTime;
+			disableTime += Time.deltaTime;
 			yield return null;
 		}
 
-		moveParticles.gameObject.SetActive (false);
+		if (linearSpeed <= .15f)
+			moveParticles.gameObject.SetActive (false);
 	}
 }

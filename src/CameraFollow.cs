@@ -192,6 +192,7 @@ public class CameraFollow : MonoBehaviour
                     offset = offsetStart;
                 }
             }
+            SetCameraMode();
         }
         catch
         {
@@ -269,7 +270,7 @@ public class CameraFollow : MonoBehaviour
 
     private void NewWaweHandler(float pauseTime, int waveNum, int maxWaweNum, bool bossWave)
     {
-        StartCoroutine(CameraIn(pauseTime));
+        cameraInCor = StartCoroutine(CameraIn(pauseTime));
     }
 
 
@@ -371,8 +372,11 @@ public class CameraFollow : MonoBehaviour
     private void OnDisable()
     {
         // Stops any running shake, zoom and search so none of them continues while the camera is
-        // disabled.
+        // disabled, and clears their flags so they can run again once it is enabled.
         StopAllCoroutines();
+        isShaking = false;
+        cooldown = false;
+        closeCorRunning = false;
 
         PlayerSpawner.OnDisplayNewWawe -= NewWaweHandler;
         HitEffect.OnExplosionCameraShake -= CameraShake;

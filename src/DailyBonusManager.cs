@@ -303,7 +303,7 @@ public class DailyBonusManager : MonoBehaviour {
     {
         // Seconds since 1900, the same epoch as NTP. The result is in seconds whereas NtpTime
         // returns milliseconds.
-        return (DateTime.Now.Subtract(new DateTime(1900, 01, 01, 0, 0, 0, DateTimeKind.Utc))).TotalSeconds;
+        return (DateTime.UtcNow.Subtract(new DateTime(1900, 01, 01, 0, 0, 0, DateTimeKind.Utc))).TotalSeconds;
     }
 
     #region coroutineStop

@@ -388,7 +388,8 @@ public class ExperienceVisualizer : MonoBehaviour
             effectShowTime += Time.deltaTime;
             // Fades the bar from the flash colour back to its start colour over effectMaxShowTime
             // seconds.
-            sliderImage.color = Color.Lerp(flashEfectColor, startSliderColor, effectShowTime/effectMaxShowTime);
+            if (sliderImage != null)
+                sliderImage.color = Color.Lerp(flashEfectColor, startSliderColor, effectShowTime/effectMaxShowTime);
             yield return null;
         }
 

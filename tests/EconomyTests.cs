@@ -175,6 +175,14 @@ public class EconomyTests
         Assert.Equal("+6000", bonusText.text);
         Host.Run(2f);
         Assert.False(popUp.activeSelf);
+
+        // Without a bar the pop-up still shows and goes.
+        Host.RegisterScene("menu", () => { BuildMenu(); rank.GetComponent<ExperienceVisualizer>().expSlider = null; });
+        Load();
+        CrystalsManager.ChangeExperienceCount(100);
+        Assert.True(popUp.activeSelf);
+        Host.Run(2f);
+        Assert.False(popUp.activeSelf);
     }
 
     [Fact]

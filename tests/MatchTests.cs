@@ -710,6 +710,12 @@ public class MatchTests
         Assert.True(player.transform.position.x > 14f);
         Transform view = player.GetComponent<ComponentFinder>().cameraPosThirdPerson;
         Assert.True(Vector3.Distance(cameraFollow.transform.position, view.position) < 0.5f);
+        // A camera enabled after the spawn finds the player itself and follows it too.
+        GameObject lateCam = new GameObject("LateCamera");
+        Add<AudioListener>(lateCam, "Listener");
+        lateCam.AddComponent<CameraFollow>();
+        Host.Run(1f);
+        Assert.True(Vector3.Distance(lateCam.transform.position, view.position) < 0.5f);
         Assert.True(player.GetComponentInChildren<MeshRenderer>().material.mainTextureOffset.y > 1f);
         // The stick, 100 px out of its 1920 / 17 px, drives the tank at that share of 5; the walk
         // plays at 0.9 of the speed and the dust shows.
@@ -721,6 +727,10 @@ public class MatchTests
         joystick.OnPointerUp(new PointerEventData(null));
         Host.Run(1f);
         Assert.Equal(0f, walk.speed);
+        Assert.False(dust.activeSelf);
+        // A blend-tree walk idles at its fixed value, but the stopped tank raises no dust.
+        player.GetComponent<BattlePlatformSpeed>().animMultipleStates = true;
+        Host.Run(1f);
         Assert.False(dust.activeSelf);
     }
 
