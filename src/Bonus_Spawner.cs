@@ -58,7 +58,7 @@ public class Bonus_Spawner : MonoBehaviour {
 
             for (int i = 0; i < bonusCount; i++) {
                 // chooseBonusByDropChance
-                int rand = Random.Range(0, totalDropChance + 1);
+                int rand = Random.Range(0, totalDropChance);
                 int checkedBonus = 0;
                 int bonusToSpown = 0;
                 for (int j=0;j<dropChances.Count;j++){
