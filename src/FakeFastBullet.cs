@@ -58,10 +58,9 @@ public class FakeFastBullet : MonoBehaviour {
 		}
 		if (myTrailRenderer != null) {
 			gradient = myTrailRenderer.colorGradient;
-			// With trailChance below 1, the trail shows half the time whatever the exact value,
-			// since only 0 or 1 is drawn.
+			// With trailChance below 1, the trail shows on that share of the shots.
 			if (trailChance < 1f) {
-				if (Random.Range(0, 2) > 0) {
+				if (Random.Range(0f, 1f) < trailChance) {
 					myTrailRenderer.enabled = true;		
 					if (fadeTime > 0f) {
 						ResetTrailGradient ();
@@ -97,6 +96,7 @@ public class FakeFastBullet : MonoBehaviour {
                 trailTransform.localRotation = Quaternion.Euler(0f, 0f, Random.Range(0f, 90f));
                 trailTransform.localPosition = Vector3.zero;
             }
+            fakeBullet.localPosition += fakeBuletSpeedVector * Time.deltaTime;
             travelledDistance += Time.deltaTime * fakeBuletSpeed;
             stateId = 2;
         }
@@ -146,7 +146,7 @@ public class FakeFastBullet : MonoBehaviour {
             if (waitBeforeDestroyTime < maxWaitBeforeDestroyTime)
             {
 				waitBeforeDestroyTime += Time.deltaTime;
-				if (fadeTime > 0f) {
+				if (fadeTime > 0f && myTrailRenderer.enabled) {
 					// alphaProp falls linearly from 1 to 0 over maxWaitBeforeDestroyTime.
 					alphaProp = 1f - (waitBeforeDestroyTime / maxWaitBeforeDestroyTime);
 					for (int i = 0; i < tempAlphaKeys.Length; i++) {

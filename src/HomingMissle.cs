@@ -26,6 +26,7 @@ public class HomingMissle : MonoBehaviour {
         StartCoroutine(wait());
         StartCoroutine(waitForLock());
         currentHealth = startHealth;
+        lifetime = 0;
         changeDirectionCooldown = false;
         LockOnTarget =null;
     }
@@ -48,6 +49,10 @@ public class HomingMissle : MonoBehaviour {
             yield return 0;
         }
         LockOnTarget=findNewTarget();
+        if (LockOnTarget != null)
+        {
+            oneFrameAgo = LockOnTarget.position;
+        }
     }
 
     public void TakeDamage(float damage, Vector3 hitPoint){

@@ -79,7 +79,7 @@ public class RifleBullet : MonoBehaviour {
 		RaycastHit hit;
 
 		// проверяем, если луч упирается в что то, то лазер стопаем и создаем эффект попадания, а задетому наносим урон
-		if (Physics.Raycast (transform.position, transform.forward, out hit, layerMask)) {
+		if (Physics.Raycast (transform.position, transform.forward, out hit, Mathf.Infinity, layerMask)) {
 			// Compares the single layer bit with layerMaskFloor; the wall effect is used only on
 			// an exact match and only when that prefab is set.
 			if (((1 << hit.transform.gameObject.layer) == layerMaskFloor) && hitEffectPrefabWall!=null) {

@@ -56,6 +56,7 @@ public class Rocket : MonoBehaviour {
 			yield return 0;
 		}
 
+		ObjectPoolExtensions.Spawn (explosionEffect, transform.position, transform.rotation);
 		explode ();
 	}
 	/// <summary>
@@ -125,8 +126,8 @@ public class Rocket : MonoBehaviour {
 				// обработка вывода урона
 				RaycastHit hit;
 				// Damage is dealt only when the ray's first hit has a root at the same position as
-				// this collider's root, so anything in between shields it.
-				if (Physics.Raycast (transform.position, relativePos, out hit, layerMask)) {
+				// this collider's root, so anything in between on layers 0, 8 or 9 shields it.
+				if (Physics.Raycast (transform.position, relativePos, out hit, Mathf.Infinity, layerMask)) {
 					// попадание
 					if (hit.transform.root.position==pointHit) {
 						CharacterStats stats2 = closeCollider.transform.root.GetComponent<CharacterStats>();

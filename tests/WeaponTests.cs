@@ -520,10 +520,16 @@ public class WeaponTests
     }
 
     // The old bullets deal their damage by their own type: lightning is energy, the rifle ballistic.
+    // The rifle looks only at layers 0 and 8, so it shoots through a pane on another layer.
     [Fact]
     public void OldBulletsDamageByTheirType()
     {
         GameObject target = Unit(0, new Vector3(0, 0, 5));
+        target.layer = 0;
+        GameObject pane = new GameObject("Pane");
+        pane.layer = 11;
+        pane.transform.position = new Vector3(0, 0, 2.5f);
+        pane.AddComponent<BoxCollider>().size = new Vector3(4, 4, 0.2f);
         Host.Frames(3);
         target.GetComponent<CharacterStats>().aEn = 0.5f;
 
@@ -533,6 +539,7 @@ public class WeaponTests
         rifleBullet.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Frames(2);
         Assert.Equal(80f, Health(target), 3);
+        pane.SetActive(false);
 
         Lightning lightning = OldBullet<Lightning>("Lightning");
         lightning.damage = 20f;
@@ -544,7 +551,8 @@ public class WeaponTests
     }
 
     // The older rocket splashes each unit it can see from where it bursts, less with distance; a
-    // wall (layer 8) shields what stands behind it. The older plasma ball stops at a ForceField shield.
+    // wall (layer 8) shields what stands behind it, a pane on a layer it does not look at (11) does
+    // not. The older plasma ball stops at a ForceField shield.
     [Fact]
     public void OldRocketSplashesWhatItSeesAndPlasmaBallStopsAtAShield()
     {
@@ -556,6 +564,8 @@ public class WeaponTests
         wall.layer = 8;
         wall.transform.position = new Vector3(-1.6f, 0, 8);
         wall.AddComponent<BoxCollider>().size = new Vector3(0.2f, 4, 4);
+        GameObject pane = Object.Instantiate(wall, new Vector3(1.6f, 0, 8), Quaternion.identity);
+        pane.layer = 11;
         Host.Frames(3);
 
         GameObject rocket = Host.Prefab("Rocket");
@@ -629,6 +639,12 @@ public class WeaponTests
         Host.Run(3f);
         Assert.Equal(health, Health(player));
         Assert.InRange(second.transform.position.z, -1f, 1f);
+
+        // A reused missile that touches something in its first frame is not yet armed.
+        GameObject third = missile.Spawn(player.transform.position, Quaternion.identity);
+        Host.Frame(0.02f);
+        Assert.False(third.activeSelf);
+        Assert.Equal(health, Health(player));
     }
 
     // The older railgun's ray pierces the units on it; the older laser beam burns the first thing
@@ -669,7 +685,8 @@ public class WeaponTests
     // The shots' looks play out on their own: a spent shell is kicked out to its right a frame after
     // it is thrown and goes back to the pool after its lifetime; a strike's fake rocket turns upward
     // and climbs ever faster until its lifetime ends; a burst's targeting mark grows to its size and
-    // fills its ring over the burst's charge, then goes.
+    // fills its ring over the burst's charge, then goes; a tracer whose fading trail this shot does
+    // not show goes after its fade time without a fault.
     [Fact]
     public void ShellFakeRocketAndTargetingMarkPlayOutAndGo()
     {
@@ -711,6 +728,18 @@ public class WeaponTests
         Assert.InRange(climbing.position.y, 18f, 20.5f);
         Host.Run(1f);
         Assert.False(climbing.gameObject.activeSelf);
+
+        FakeFastBullet tracer = Tracer().GetComponent<FakeFastBullet>();
+        tracer.fadeTime = 0.5f;
+        tracer.trailChance = 0f;
+        System.IO.TextWriter errors = System.Console.Error;
+        System.IO.StringWriter logged = new System.IO.StringWriter();
+        System.Console.SetError(logged);
+        GameObject traced = tracer.gameObject.Spawn(Vector3.zero, Quaternion.identity);
+        Host.Run(1.5f);
+        System.Console.SetError(errors);
+        Assert.False(traced.activeSelf);
+        Assert.Equal("", logged.ToString());
     }
 
     // ---- Job 13: specials and fields ----
