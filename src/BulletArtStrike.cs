@@ -61,6 +61,7 @@ public class BulletArtStrike : Bullet
         // The ray starts 20 units above the target and reaches 25, so it finds ground up to 5
         // units below explosionPos.
         upperPoint = new Vector3(explosionPos.x, explosionPos.y + 20f, explosionPos.z);
+        directHitCollider = null;
 
         if (Physics.Raycast(upperPoint, -transform.up, out rcHit, 25f, layerMask))
         {
@@ -86,8 +87,6 @@ public class BulletArtStrike : Bullet
         maxHits = 4;
         hits = 0;
 
-        // directHitCollider is never cleared, so a shell that misses the raycast can damage the
-        // previous shell's collider again.
         if (directHitCollider != null)
         {
             SetDamage(directHitCollider, explosionPos, 1f, false, false, false);

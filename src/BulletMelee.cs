@@ -17,6 +17,7 @@ public class BulletMelee : Bullet
 
     float maxDamage;
     float damageDone;
+    float startDamage;
     float startPitch = 1f;
 
     Collider[] hittedColliders;
@@ -30,8 +31,8 @@ public class BulletMelee : Bullet
 
     private void OnEnable()
     {
-        // maxDamage uses the damage at enable time; damage is halved in place after the cap and is
-        // not restored here, so a reused bullet starts lower.
+        // damage is halved in place after the cap, so each use starts again from the prefab's.
+        damage = startDamage;
         maxDamage = damage * maxHitCount;
         StartCoroutine(Hit());
     }
@@ -87,8 +88,8 @@ public class BulletMelee : Bullet
                 }
             }
 
-            // Stops at maxHitCount - 1 enemy hits, e.g. 2 when maxHitCount is 3.
-            if (hittedNumber >= maxHitCount - 1)
+            // Stops at maxHitCount enemy hits.
+            if (hittedNumber >= maxHitCount)
             {
                 break;
             }
@@ -113,6 +114,7 @@ public class BulletMelee : Bullet
     {
         base.FindComponents();
         myTransform = GetComponent<Transform>();
+        startDamage = damage;
 
         if (hitSound != null)
         {

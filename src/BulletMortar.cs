@@ -80,6 +80,7 @@ public class BulletMortar : Bullet
         upperPoint = new Vector3(explosionPos.x, explosionPos.y + 10, explosionPos.z);
         // Casts down from 10 units above over 12 units to find the real ground or a unit under the
         // marker; failing that it snaps to the nav mesh within 1 unit.
+        directHitCollider = null;
         if (Physics.Raycast(upperPoint, -transform.up, out rcHit, 12, layerMask))
         {
             // The object hit by the ray takes full directHitDamageCoeff damage and is skipped in

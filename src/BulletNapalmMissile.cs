@@ -76,11 +76,10 @@ public class BulletNapalmMissile : BulletHomingMissile
         }
 
         totalBurnTime = 0;
+        burnTime = 0;
 
         while (totalBurnTime < maxBurnTime)
         {
-            // burnTime is not reset here, so the first tick's timing depends on the value left
-            // over from the last use.
             if (burnTime > burnEverySec)
             {
                 Burn();

@@ -86,14 +86,22 @@ public class BulletRailgun : Bullet
 		yield return null;
 		
 		hits = Physics.RaycastAll(myTransform.position, myTransform.forward, 50f, layerMask);
+		// RaycastAll gives the hits in no set order; nearest first, the cap stops at the nearest.
+		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 		rcHit = new RaycastHit();
 		int counter = 0;
 		float distProportion = 0f;
 		if(hits.Length > 0){
 			rcHit = hits[hits.Length - 1];
 		}
-		// The beam starts at full shootDistance and is shortened only when the hit cap is reached.
+		// The beam starts at full shootDistance, its inner points again at most 1 unit from each end,
+		// and is shortened only when the hit cap is reached.
 		lineRenderer.SetPosition(lineRendererPosCount - 1, new Vector3(0, 0, shootDistance));
+		if(lineRendererPosCount > 2){
+			minDist = Mathf.Min(shootDistance/2f, 1f);
+			lineRenderer.SetPosition(1, new Vector3(0, 0, minDist));
+			lineRenderer.SetPosition(lineRendererPosCount - 2, new Vector3(0, 0, shootDistance - minDist));
+		}
 		while(counter <= hits.Length -1){
 			try{
 				rcHit = hits[counter];

@@ -61,6 +61,8 @@ public class RailgunBullet : MonoBehaviour
     {
         
         RaycastHit[] hits = Physics.RaycastAll(transform.position, transform.forward, 1000f);
+        // RaycastAll gives the hits in no set order; nearest first, the nearest are damaged.
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         RaycastHit rcHit = new RaycastHit();
         int i =0;
         if (hits.Length > 0) {

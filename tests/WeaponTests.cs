@@ -203,6 +203,15 @@ public class WeaponTests
         Host.Frames(4);
         Assert.Equal(50f, Health(near), 3);
         Assert.Equal(70f, Health(far), 3);
+
+        // Shot back from z 20 the nearer unit is the one made last: a cap of one hit takes it and
+        // stops the beam at it.
+        BulletRailgun back = railgun.gameObject.Spawn(new Vector3(0, 0, 20), Quaternion.LookRotation(-Vector3.forward)).GetComponent<BulletRailgun>();
+        back.maxHitCount = 1;
+        Host.Frames(4);
+        Assert.Equal(50f, Health(near), 3);
+        Assert.Equal(40f, Health(far), 3);
+        Assert.Equal(new Vector3(0, 0, 10), back.GetComponent<LineRenderer>().GetPosition(1));
     }
 
     [Fact]
@@ -395,6 +404,7 @@ public class WeaponTests
         mortar.hitPlace = MatchSetup.Child(mortar.gameObject, "HitPlace").transform;
         mortar.targetingSystem = MatchSetup.Add<Image>(mortar.gameObject, "Marker").transform;
         mortar.fakeBullet = Tracer();
+        GameObject mortarPrefab = mortar.gameObject;
         mortar = mortar.gameObject.Spawn(Vector3.zero, Quaternion.identity).GetComponent<BulletMortar>();
         mortar.SetBullet(0, -999f);
         Host.Frames(2);
@@ -407,6 +417,11 @@ public class WeaponTests
         Host.Run(1f);
         Transform tracer = Object.FindObjectOfType<FakeFastBullet>().fakeBullet;
         Assert.InRange(tracer.localPosition.z, 17f, 19.5f);
+
+        // Used again where its ray meets nothing, it spares the unit that it struck before.
+        Assert.Same(mortar, mortarPrefab.Spawn(new Vector3(0, 0, 30), Quaternion.identity).GetComponent<BulletMortar>());
+        Host.Run(1.2f);
+        Assert.Equal(100f, Health(hit), 3);
     }
 
     // A sight reaches one unit past what it points at, or 30 units into the open; switching the
@@ -462,8 +477,9 @@ public class WeaponTests
         BulletArtStrike strike = Prefab<BulletArtStrike>(40f);
         strike.timeBetweenHits = 0.5f;
         strike.fakeBullet = Tracer();
-        strike.hitPositions = new Transform[2];
-        for (int i = 0; i < 2; i++)
+        // The third shell falls on empty ground at z 30, clear of both units.
+        strike.hitPositions = new Transform[3];
+        for (int i = 0; i < 3; i++)
         {
             strike.hitPositions[i] = MatchSetup.Child(strike.gameObject, "Pos", new Vector3(0, 0, 10 * (i + 1))).transform;
         }
@@ -475,7 +491,8 @@ public class WeaponTests
         Host.Run(0.5f);
         Assert.Equal(60f, Health(second), 3);
         Host.Run(1f);
-        Assert.Equal(2, Object.FindObjectsOfType<FakeFastBullet>().Length);
+        Assert.Equal(60f, Health(second), 3);
+        Assert.Equal(3, Object.FindObjectsOfType<FakeFastBullet>().Length);
         foreach (FakeFastBullet fake in Object.FindObjectsOfType<FakeFastBullet>())
         {
             Assert.InRange(fake.fakeBullet.localPosition.z, 17f, 19.5f);
@@ -680,6 +697,12 @@ public class WeaponTests
         laser.gameObject.Spawn(Vector3.zero, Quaternion.identity);
         Host.Run(1.5f);
         Assert.Equal(30f, Health(near), 3);
+
+        // Shot back from z 20, the railgun's one hit goes to the nearer unit, not the first made.
+        railgun.gameObject.Spawn(new Vector3(0, 0, 20), Quaternion.LookRotation(-Vector3.forward)).GetComponent<RailgunBullet>().maxHitCount = 2;
+        Host.Frames(4);
+        Assert.Equal(30f, Health(near), 3);
+        Assert.Equal(40f, Health(far), 3);
     }
 
     // The shots' looks play out on their own: a spent shell is kicked out to its right a frame after
@@ -760,12 +783,22 @@ public class WeaponTests
         melee.meleeWeaponConnectionPoint = player.transform;
         melee.shootersMelee = new[] { MeleeWeapon() };
         player.SetActive(true);
-        GameObject enemy = Unit(1, new Vector3(0, 0, 2));
+        GameObject ally = Unit(0, new Vector3(0, 0, -2));
+        GameObject[] enemies = { Unit(1, new Vector3(0, 0, 2)), Unit(1, new Vector3(1.5f, 0, 2)), Unit(1, new Vector3(-1.5f, 0, 2)) };
         Host.Frames(3);
 
-        Assert.True(melee.Shoot());
-        Host.Run(1f);
-        Assert.Equal(65f, Health(enemy), 3);
+        // The blow cuts all three enemies, its cap of three; past its damage cap (the ally counts
+        // too) it halves, and the pooled blow of the next swing starts whole again.
+        for (int swing = 1; swing <= 2; swing++)
+        {
+            Assert.True(melee.Shoot());
+            Host.Run(1.5f);
+            foreach (GameObject enemy in enemies)
+            {
+                Assert.Equal(100f - 35f * swing, Health(enemy), 3);
+            }
+        }
+        Assert.Equal(100f, Health(ally));
     }
 
     [Fact]
