@@ -169,8 +169,8 @@ public class Ai : MonoBehaviour {
         {
             protector = false;
             protectableObjectTransform = null;
-            // Leaving defence mode drops the owner and applies the half-speed protector slowdown.
-            SlowDownProtector(true);
+            // Leaving defence mode drops the owner and lifts the half-speed protector slowdown.
+            SlowDownProtector(false);
         }
     }
 
@@ -189,15 +189,15 @@ public class Ai : MonoBehaviour {
                 distance = Vector3.Distance(targetTransform.position, myTransform.position);
                 canSeeTarget = CanSeeTarget(targetTransform.position);
                 //if the target is far away, we don't need to check it so often
-                if (targetDistance > 40)
+                if (distance > 40)
                 {
                     maxCdTime = thinkCooldownTime * 2;
                 }
-                else if (targetDistance > 30)
+                else if (distance > 30)
                 {
                     maxCdTime = thinkCooldownTime * 1.5f;
                 }
-                else if (targetDistance > 30)
+                else
                 {
                     maxCdTime = thinkCooldownTime;
                 }
@@ -466,11 +466,10 @@ public class Ai : MonoBehaviour {
         {
             if (targetTransform == null)
             {   //if we dont have enemy, just go forward
-                // Picks a point 20 units ahead and rotates it about the world origin, not around
-                // the drone, so the destination may be far away.
-                randomPos = myTransform.position + myTransform.forward * 20;
+                // Picks a point 20 units ahead and turns it about the drone by a random angle.
+                randomPos = myTransform.forward * 20;
                 randomRot = UnityEngine.Random.Range(0f, 360f);
-                randomPos = Quaternion.Euler(0, randomRot, 0) * randomPos; //globalRotation
+                randomPos = myTransform.position + Quaternion.Euler(0, randomRot, 0) * randomPos; //globalRotation
                 tp = randomPos;
             }
             else
@@ -529,7 +528,8 @@ public class Ai : MonoBehaviour {
     Transform findNewTarget()
     {
         target = null;
-        myTeamId = networkAgent.TeamIdAi;
+        // Without a NetworkAgent the drone fights as team 777, as its guns' shells do.
+        myTeamId = networkAgent != null ? networkAgent.TeamIdAi : 777;
 		searchableCharacters = CharacterStats.searhableCharacters;
         if (healer)
         {

@@ -96,6 +96,11 @@ public class DroneModeControl : MonoBehaviour {
     }
 
     #region coroutineStop
+    private void OnEnable()
+    {
+        _instance = this;
+    }
+
     private void OnDisable()
     {
         StopAllCoroutines();

@@ -74,6 +74,7 @@ public class EnemyAi : MonoBehaviour {
         rescanCooldown = false;
         lookingForTarget = false;
         setTargetPosCoolDown = false;
+        canSeeCoolDown = false;
 
         StopAllCoroutines();
 

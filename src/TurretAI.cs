@@ -48,7 +48,8 @@ public class TurretAI : MonoBehaviour {
 		
 		// получаем платформу с оружием
 		weaponPlatform = transform.FindChild ("WeaponPlatform");
-		forceField = transform.FindChild ("ForceField").gameObject;
+		Transform forceFieldTransform = transform.FindChild ("ForceField");
+		forceField = forceFieldTransform != null ? forceFieldTransform.gameObject : null;
 
 		if (forceField != null) {
 			forceField.gameObject.SetActive (false);

@@ -272,12 +272,22 @@ public class MatchTests
         Spawn(Character("Far", 1, 50f), new Vector3(0f, 0f, -12f));
         Spawn(Character("Ally", 0, 50f), new Vector3(3f, 0f, 0f));
         GameObject drone = Drone(0, Vector3.zero);
+        // A gun with no NetworkAgent fights as team 777, against both sides.
+        GameObject gun = Host.Prefab("Gun");
+        ComponentFinder parts = gun.AddComponent<ComponentFinder>();
+        parts.weaponPlatform = parts.eyePoint = Child(gun, "WeaponPlatform", new Vector3(0f, 1.5f, 0f)).transform;
+        Shooter gunShooter = Add<Shooter>(parts.weaponPlatform.gameObject, "Weapon_0");
+        gunShooter.bulletPrefab = Host.Prefab("Shell");
+        gun.AddComponent<WeaponManager>().weapons = new[] { gunShooter };
+        gun = Spawn(Aim(gun), new Vector3(0f, 0f, 18f));
 
         Host.Run(2f);
 
         Transform platform = drone.GetComponent<ComponentFinder>().WeaponPlatform();
         Assert.True(Vector3.Angle(platform.forward, near.transform.position - platform.position) < 15f);
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+        platform = gun.GetComponent<ComponentFinder>().WeaponPlatform();
+        Assert.True(Vector3.Angle(platform.forward, near.transform.position - platform.position) < 15f);
     }
 
     // The healer's gun is a beam that heals; it picks the hurt ally, not the hurt enemy nearer by.
@@ -396,6 +406,13 @@ public class MatchTests
 
         Assert.False(drone.GetComponent<Ai>().Protector);
         Assert.Same(mode.offenciveSprite, mode.modeImage.sprite);
+        Assert.Equal(3.5f, drone.GetComponent<NavMeshAgent>().speed);
+
+        // A button hidden and shown again still takes the remote switch.
+        buttonGo.SetActive(false);
+        buttonGo.SetActive(true);
+        DroneModeControl.SwitchDroneModeRemote();
+        Assert.True(drone.GetComponent<Ai>().Protector);
     }
 
     [Fact]
@@ -426,6 +443,18 @@ public class MatchTests
 
         Assert.True(Vector3.Distance(enemy.transform.position, target.transform.position) < 8f);
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
+
+        // Put away while a wall hides its target, it looks again when it comes back.
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.2f);
+        wall.transform.position = new Vector3(0f, 0f, 18f);
+        Host.Run(0.4f);
+        enemy.SetActive(false);
+        wall.SetActive(false);
+        int shells = GameObject.FindGameObjectsWithTag("Shell").Length;
+        enemy.SetActive(true);
+        Host.Run(2f);
+        Assert.True(GameObject.FindGameObjectsWithTag("Shell").Length > shells);
     }
 
     [Fact]
@@ -439,7 +468,6 @@ public class MatchTests
         GameObject turret = new GameObject("OldTurret");
         turret.SetActive(false);
         turret.AddComponent<NavMeshAgent>().speed = 3f;
-        Child(turret, "ForceField");
         GameObject shell = Host.Prefab("Shell");
         shell.tag = "Shell";
         Add<Shooter>(Child(turret, "WeaponPlatform"), "Weapon_1").bulletPrefab = shell;
@@ -447,11 +475,16 @@ public class MatchTests
         ai.targetTag = "Enemy";
         ai.scanRadius = 30f;
         ai.rotationSpeed = 180f;
+        // The same turret without a shield child.
+        GameObject bare = Object.Instantiate(turret);
+        Child(turret, "ForceField");
         turret.SetActive(true);
+        bare.SetActive(true);
 
         Host.Run(4f);
 
         Assert.True(Vector3.Distance(turret.transform.position, new Vector3(3f, 0f, 0f)) < 0.5f);
+        Assert.True(Vector3.Distance(bare.transform.position, new Vector3(3f, 0f, 0f)) < 0.5f);
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
     }
 
