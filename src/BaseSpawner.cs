@@ -153,6 +153,7 @@ public class BaseSpawner : MonoBehaviour {
 		while (true) {
 			if (randomActorType) {
 				currentActorInListNum = Random.Range (0, actorPrefabs.Length);
+				actorPower = actorPrefabs [currentActorInListNum].GetComponent<CharacterStats> ().power;
 			}
 
 			// Check all power on battle + spawning actor;

@@ -23,6 +23,7 @@ public class CharacterStats : MonoBehaviour
     public float aEn; // armor energy
     public float aLas; // armor laser
     private float aTotal; // armor total
+    private float startMaxHealth;
 
     [Space(10)]
     private ulong lastHitterId;
@@ -184,8 +185,9 @@ public class CharacterStats : MonoBehaviour
 
             if (_playersCount > 1)
             {
-                // With 3 players the factor is 1 + 2 * 0.4 = 1.8, so 100 becomes 180. SetAlive
-                // scales the current maxHealth, so each call compounds the increase.
+                // With 3 players the factor is 1 + 2 * 0.4 = 1.8, so 100 becomes 180. It scales the
+                // unit's own max health, so setting the unit up again does not compound it.
+                maxHealth = startMaxHealth;
                 SetAlive(1f + (_playersCount - 1) * 0.4f);
             }
         }
@@ -690,7 +692,10 @@ public class CharacterStats : MonoBehaviour
             searhableCharacters.Remove(mySearchableCharacter);
             Destroy(mySearchableCharacter);
 
-            healthSlider.DestroyHealthSlider();
+            if (healthSlider != null)
+            {
+                healthSlider.DestroyHealthSlider();
+            }
 
             // Scores and amunition update
             if (power != 0)
@@ -726,6 +731,7 @@ public class CharacterStats : MonoBehaviour
         // Health starts full before the network agent is read. localControl keeps its default of
         // true for the two frames below.
         currentHealth = maxHealth;
+        startMaxHealth = maxHealth;
 
         yield return null;
         yield return null;

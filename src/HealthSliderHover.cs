@@ -170,6 +170,10 @@ public class HealthSliderHover : HealthSlider
 			if(!myTransform.gameObject.activeSelf)
 			{
 				myTransform.gameObject.SetActive(true);
+				if(nameText != null)
+				{
+					textTransform.gameObject.SetActive(true);
+				}
 			}
 
 			if(!showCorRunning)

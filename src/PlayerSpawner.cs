@@ -452,7 +452,7 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 		}
 
 		if (ObjectFinder.GetGameModePanelHelper () != null) {
-			ObjectFinder.GetGameModePanelHelper().ChangeMode(gameMode);
+			ObjectFinder.GetGameModePanelHelper().ChangeMode(gm);
 		}
 
 		if (gameMode != gm) {
@@ -824,7 +824,6 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 	void OnDisable()
 	{
 
-			if(!demo)
 		if (Networking.PrimarySocket != null)
 		if (Networking.PrimarySocket.IsServer)
 		{
@@ -832,6 +831,11 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 			Networking.PrimarySocket.playerDisconnected -= MyOnPlayerDisconnected;
 		}
 		StopAllCoroutines();
+	}
+
+	void OnDestroy()
+	{
+		ButtonsListener.PlayerModelChangeEvent -= PlayerSpawn;
 	}
 
 	protected override void OnApplicationQuit()

@@ -80,9 +80,8 @@ public class SpownerMotherball : MonoBehaviour {
         cooldownTimePassed = 0;
         while (cooldownTimePassed < 20/spownRate){
             cooldownTimePassed+=Time.deltaTime;
-            // The lerp factor cooldownTimePassed*2 reaches only about 0.1 of the 90 degrees within
-            // 0.05 s, so each step turns a fraction of the quarter.
-            angle = Mathf.LerpAngle(fromAngle, fromAngle + 90, cooldownTimePassed*2);
+            // The lerp factor reaches 1 as the turning time ends, so each turn is a full quarter.
+            angle = Mathf.LerpAngle(fromAngle, fromAngle + 90, cooldownTimePassed*spownRate/20);
             transform.eulerAngles = new Vector3(0, angle, 0);
             yield return 0;
         }

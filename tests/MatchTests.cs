@@ -216,6 +216,30 @@ public class MatchTests
     }
 
     [Fact]
+    public void RandomWavesCountEachPickedActorsOwnPower()
+    {
+        Play();
+        Add<Slider>(new GameObject("EnemyBaseHealthSlider"), "Slider").transform.parent.gameObject.AddComponent<HealthSlider>();
+        GameObject baseGo = new GameObject("EnemyBase");
+        baseGo.SetActive(false);
+        baseGo.AddComponent<SphereCollider>().radius = 3f;
+        baseGo.AddComponent<CharacterStats>().maxHealth = 1000f;
+        NetworkAgent agent = baseGo.AddComponent<NetworkAgent>();
+        agent.playerId = agent.teamId = 777;
+        baseGo.AddComponent<ComponentFinder>().battlePlatform = baseGo.transform;
+        BaseSpawner spawning = baseGo.AddComponent<BaseSpawner>();
+        spawning.respawnPositions = new[] { Child(baseGo, "Gate", new Vector3(0f, 0f, 30f)).transform };
+        spawning.cooldownTime = 0.1f;
+        spawning.randomActorType = true;
+        spawning.actorPrefabsTier2 = new[] { Character("Heavy", 0, 20f, 15), Character("Light", 0, 20f, 1) };
+        baseGo.SetActive(true);
+
+        // Level 3's power of 14 never fits a unit of power 15, whatever was picked before it.
+        Host.Run(5f, 0.05f);
+        Assert.Equal(0, Count("Heavy(Clone)"));
+    }
+
+    [Fact]
     public void DirectorAnnouncesTheWavesSwitchesTheMotherballsClearsThePoolsAndWins()
     {
         Director waves = directorPrefab.GetComponent<Director>();
@@ -524,6 +548,7 @@ public class MatchTests
         Slider slider = Add<Slider>(bar, "Slider");
         HealthSliderHover hover = bar.AddComponent<HealthSliderHover>();
         hover.sliderImage = Add<Image>(slider.gameObject, "Fill");
+        hover.nameText = Add<Text>(bar, "Name");
         GameObject enemy = Spawn(prefab, new Vector3(10f, 0f, 14f));
         Host.Run(0.5f);
         hover = (HealthSliderHover)enemy.GetComponent<CharacterStats>().HealthSlider;
@@ -543,10 +568,12 @@ public class MatchTests
         Assert.InRange(hover.GetComponent<CanvasGroup>().alpha, 0.6f, 0.9f);
         Host.Run(0.5f);
         Assert.False(hover.gameObject.activeSelf);
+        Assert.False(hover.nameText.gameObject.activeSelf);
 
         // A hidden enemy's bar stays unseen through repeated hits.
         hover.SetInvisible(true);
         enemy.GetComponent<CharacterStats>().TakeDamage(5f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
+        Assert.True(hover.nameText.gameObject.activeSelf);
         Host.Frames(3);
         enemy.GetComponent<CharacterStats>().TakeDamage(5f, enemy.transform.position, Bullet.BulletType.Ballistic, 0);
         Assert.Equal(0f, hover.GetComponent<CanvasGroup>().alpha);
@@ -657,6 +684,10 @@ public class MatchTests
         GameObject enemy = Spawn(Enemy(), new Vector3(0f, 0f, 20f));
         Host.Run(0.5f);
         Kill(enemy);
+        // One killed before its health bar is set up counts as well.
+        GameObject early = Spawn(Enemy(), new Vector3(0f, 0f, 25f));
+        Host.Frames(3);
+        Kill(early);
 
         Kill(spawner.OwnerPlayer, 1);
         Host.Frame();
@@ -674,9 +705,9 @@ public class MatchTests
         Assert.False(game.Win);
         Assert.True(looserPanel.activeSelf);
         Assert.False(winnerPanel.activeSelf);
-        Assert.Equal("100", rewardText.text);
+        Assert.Equal("200", rewardText.text);
         Assert.True(restartButton.activeSelf);
-        Assert.Equal(100, CrystalsManager.GetExperienceCount());
+        Assert.Equal(200, CrystalsManager.GetExperienceCount());
 
         PlayerSpawner lost = spawner;
         new GameObject("HudButtons").AddComponent<ButtonsListener>().ChangeServerScene();

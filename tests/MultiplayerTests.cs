@@ -97,6 +97,13 @@ public class MultiplayerTests
         Assert.Equal(2, ScoreCounter.playersCount);
         Assert.Equal(3, ScoreCounter.GetMyRank(bob.NetworkId));
 
+        // Two players give an enemy unit 1.4 times its health, once, however often it is set up.
+        NetworkAgent enemy = null;
+        Networking.Instantiate(Character("Enemy", 777, 100f), Vector3.zero, Quaternion.identity, NetworkReceivers.AllBuffered, na => enemy = (NetworkAgent)na);
+        enemy.SetCharacter(777, 777);
+        enemy.SetCharacter(777, 777);
+        Assert.Equal(140f, enemy.GetComponent<CharacterStats>().maxHealth);
+
         spawner.OwnerPlayer.GetComponent<CharacterStats>().TakeDamage(1000f, Vector3.zero, Bullet.BulletType.Ballistic, bob.NetworkId);
         KillMessage kill = feedPanel.GetComponentInChildren<KillMessage>();
         Assert.Equal("Bob", kill.killerText.text);
@@ -134,9 +141,15 @@ public class MultiplayerTests
     public void ClientInAnotherSceneRejoinsInTheServersAndANewerServerSendsItToTheMenu()
     {
         Host.RegisterScene("arena", () => Spawner());
+        GameModePanelHelper modes = null;
         Host.RegisterScene("arena2", () =>
         {
             new GameObject("StartGame").AddComponent<StartGame>();
+            modes = new GameObject("GameModePanel").AddComponent<GameModePanelHelper>();
+            modes.singleplayerModePanel = Child(modes.gameObject, "Single");
+            modes.multiplayerModeAssaultPanel = Child(modes.gameObject, "Assault");
+            modes.multiplayerModeCoopPanel = Child(modes.gameObject, "Coop");
+            modes.multiplayerModeDmPanel = Child(modes.gameObject, "Dm");
             Spawner();
         });
         SceneManager.LoadScene("arena");
@@ -147,6 +160,11 @@ public class MultiplayerTests
         Host.Frames(5);
         Assert.Equal("arena2", SceneManager.GetActiveScene().name);
         Assert.False(Networking.PrimarySocket.IsServer);
+
+        // The server's count update names the mode, which the mode panel shows.
+        Networking.RemoteRPC(null, ObjectFinder.GetPlayerSpawner(), "ChangePlayerCountBRPC", 2, "PVP");
+        Assert.True(modes.multiplayerModeDmPanel.activeSelf);
+        Assert.False(modes.singleplayerModePanel.activeSelf);
 
         Networking.RemoteRPC(null, ObjectFinder.GetPlayerSpawner(), "SetServerVersion", "13");
         Assert.Equal(1, PlayerPrefs.GetInt("ClientsVersionsMismatch"));
