@@ -33,6 +33,7 @@ public class ForceFieldNetworked : ForceField
 	private bool lastScaleChecked;
 	private bool forceFieldEnabled;
 	private bool lifeTimeIncreased;
+	private bool collapsing;
 	private Vector3 startSizeV3;
 
 
@@ -88,8 +89,9 @@ public class ForceFieldNetworked : ForceField
 			timeFromLastHit = (timeFromLastHit < 0) ? 0 : timeFromLastHit;
 
 			// Regrows at 0.2 scale per second, so going from 0 to full takes 5 seconds. A zero
-			// timeUntillRegen turns regrowth off.
-			if (timeFromLastHit == 0f && timeUntillRegen != 0f)
+			// timeUntillRegen turns regrowth off, and so does the collapse at the end of the lifetime,
+			// until a recharge.
+			if (timeFromLastHit == 0f && timeUntillRegen != 0f && !collapsing)
 			{
 				forceFieldScale = forceFieldScale + (0.2f * Time.deltaTime);
 			}
@@ -175,6 +177,7 @@ public class ForceFieldNetworked : ForceField
 
 	public override void RechargeForceField()
 	{
+		collapsing = false;
 		EnableForceField(true);
 		forceFieldScale = startSize;
 	}
@@ -246,6 +249,7 @@ public class ForceFieldNetworked : ForceField
 				{
 					startFFScale = forceFieldScale;
 					lastScaleChecked = true;
+					collapsing = true;
 				}
 
 				forceFieldScale = startFFScale * ((maxLifeTime - lifetime) / timeBeforeCollapse);

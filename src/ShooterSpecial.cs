@@ -96,7 +96,7 @@ public class ShooterSpecial : MonoBehaviour
         }
 
         // If several buttons share the number, the last one found wins. If none match, myButton
-        // stays null and the ResetCooldown call below throws.
+        // stays null and the ability runs without a button.
         foreach (WeaponSpecialButtonHelper _helper in ObjectFinder.WeaponSpecialButtonHelpers())
         {
             if (_helper.GetMyNum() == GetMyNum())
@@ -105,7 +105,10 @@ public class ShooterSpecial : MonoBehaviour
             }
         }
         UpdateButton(); //set new button to reflect class state (ammo count)
-        myButton.ResetCooldown(); //just in case old button has unfinished cooldown timer
+        if (myButton != null)
+        {
+            myButton.ResetCooldown(); //just in case old button has unfinished cooldown timer
+        }
     }
 
     /// <summary>
@@ -125,7 +128,7 @@ public class ShooterSpecial : MonoBehaviour
         {
             return;
         }
-        if (isPlayer && networkAgent.LocalControl == true && ownerGameManager != null && myButton != null)
+        if (isPlayer && localControl && ownerGameManager != null && myButton != null)
         {
             myButton.SetText(GetButtonText()); //assign new ammo to button
         }
@@ -171,12 +174,15 @@ public class ShooterSpecial : MonoBehaviour
     {
         ammo = ammo + 1; //assign ammo
         UpdateButton(); //set weapon button to reflect remaining ammo
-        // Stopping all coroutines also ends any running fire or spawn coroutine of the subclass,
-        // not only the cooldown.
+        // Only the cooldown ends, on its next step; a running fire or spawn coroutine of the
+        // subclass goes on to its end.
         if (cooldown) //if recieved during cooldown - stop it
         {
-            StopAllCoroutines();
-            myButton.ResetCooldown();
+            cooldownTimePassed = cooldownTime;
+            if (myButton != null)
+            {
+                myButton.ResetCooldown();
+            }
             cooldown = false;
         }
     }

@@ -81,7 +81,10 @@ public class ShooterSpecialDrone : ShooterSpecial
 
                 if (myBullets >= maxBulletsOnScene)
                 {
-                    myButton.VisualiseError();
+                    if (myButton != null)
+                    {
+                        myButton.VisualiseError();
+                    }
                     yield break; //interupt coroutine
                 }
             }

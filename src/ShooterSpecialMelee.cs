@@ -145,8 +145,8 @@ public class ShooterSpecialMelee : ShooterSpecial
             startPitch = whooshSound.pitch;
         }
 
-        // Non-humanoid owners swing through the weapon model's own animator. The hashes are only
-        // set when that animator exists, and HitCor uses the animator without a null check.
+        // Non-humanoid owners swing through the weapon model's own animator, when it has one. The
+        // hashes are only set when that animator exists.
         if (!isHumanoid)
         {
             ownWeaponAnimator = meleeWeaponModelGo.GetComponent<Animator>();
@@ -196,7 +196,7 @@ public class ShooterSpecialMelee : ShooterSpecial
 
         weaponCustomizerMelee.SetVisibilityCoeff(0); //start hide-out
 
-        if (!isHumanoid)
+        if (!isHumanoid && ownWeaponAnimator != null)
         {
             ownWeaponAnimator.SetInteger(meleeHitType_i, animationIndex);
             ownWeaponAnimator.SetTrigger(meleeHitTrigger_t);

@@ -781,7 +781,7 @@ public class WeaponTests
         GameObject special = MatchSetup.Child(player, "Special_2");
         ShooterSpecialMelee melee = special.AddComponent<ShooterSpecialMelee>();
         melee.meleeWeaponConnectionPoint = player.transform;
-        melee.shootersMelee = new[] { MeleeWeapon() };
+        melee.shootersMelee = new[] { MeleeWeapon(), MeleeWeapon(false) };
         player.SetActive(true);
         GameObject ally = Unit(0, new Vector3(0, 0, -2));
         GameObject[] enemies = { Unit(1, new Vector3(0, 0, 2)), Unit(1, new Vector3(1.5f, 0, 2)), Unit(1, new Vector3(-1.5f, 0, 2)) };
@@ -799,6 +799,11 @@ public class WeaponTests
             }
         }
         Assert.Equal(100f, Health(ally));
+
+        // A weapon whose model has no animator of its own swings all the same, and kills them.
+        Assert.True(melee.Shoot(1));
+        Host.Run(1.5f);
+        Assert.True(enemies[0] == null);
     }
 
     [Fact]
@@ -838,6 +843,44 @@ public class WeaponTests
         Ai companion = Object.FindObjectOfType<Ai>();
         Assert.Equal(new Vector3(0, 0, -3), companion.transform.position);
         Assert.Equal(0ul, companion.GetComponent<NetworkAgent>().TeamId);
+    }
+
+    // Bonus ammo in the middle of a burst ends only the cooldown: the burst still stops at its end.
+    // An ability with no button takes bonus ammo in its cooldown too, and one that has only just
+    // come, before it has found its player's agent, shows the bonus once it is bound.
+    [Fact]
+    public void BonusAmmoEndsASpecialsCooldownButNotItsBurst()
+    {
+        HudGameManager();
+        WeaponSpecialButtonHelper helper = SpecialButton(2);
+        WeaponSpecialButtonHelper third = SpecialButton(3);
+        GameObject player = Match();
+        GameObject enemy = Unit(1, new Vector3(0, 0, 10), 200f);
+        ButtonsListener hud = new GameObject("HUD").AddComponent<ButtonsListener>();
+        WeaponManager weapons = player.GetComponent<WeaponManager>();
+        player.GetComponentInChildren<ShooterSpecialDrone>().regenCooldownTime = 5f;
+        Host.Frames(3);
+
+        // Shots of 20 at 0.1 and 0.35 s, the bonus at 0.3 s.
+        hud.PlayerWeaponSpecialFire(2);
+        Host.Run(0.3f);
+        weapons.RecieveSpecialBonusAmmo(2, true);
+        Assert.Equal("2", helper.ammoText.text);
+        Assert.Equal(0f, helper.cooldownImage.fillAmount);
+        Host.Run(1f);
+        Assert.Equal(160f, Health(enemy), 3);
+
+        hud.PlayerWeaponSpecialFire(1);
+        Host.Frame();
+        weapons.RecieveSpecialBonusAmmo(1, true);
+        hud.PlayerWeaponSpecialFire(1);
+        Host.Frames(3);
+        Assert.Equal(2, Object.FindObjectsOfType<Ai>().Length);
+
+        MatchSetup.Child(player, "Special_3").AddComponent<ShooterSpecialBullet>();
+        weapons.RecieveSpecialBonusAmmo(3, true);
+        Host.Frames(3);
+        Assert.Equal("1", third.ammoText.text);
     }
 
     // A healing hit shows its effect on the unit for the effect's time; a second hit while it shows
@@ -942,7 +985,7 @@ public class WeaponTests
         return helper;
     }
 
-    static ShooterMelee MeleeWeapon()
+    static ShooterMelee MeleeWeapon(bool animated = true)
     {
         GameObject weapon = Host.Prefab("Sword");
         weapon.AddComponent<WeaponCustomizerMelee>();
@@ -951,7 +994,8 @@ public class WeaponTests
         shooterMelee.maxActionTime = 0.4f;
         shooterMelee.meleeWeaponModel = MatchSetup.Child(weapon, "Model");
         shooterMelee.meleeWeaponModel.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-        shooterMelee.meleeWeaponModel.AddComponent<Animator>();
+        if (animated)
+            shooterMelee.meleeWeaponModel.AddComponent<Animator>();
 
         BulletMelee blow = Prefab<BulletMelee>(35f);
         blow.hitCapsuleRadius = 1.5f;
@@ -1061,12 +1105,17 @@ public class WeaponTests
         Host.Run(1f);
         Assert.Equal(5f / 6f + 0.1f, agent.ForceFieldScale, 2);
         // Full by 3.3 s, then halfway through falling to nothing over the last half second of its
-        // 4 s, which began a few frames after it was switched on; off at the end until it grows back.
+        // 4 s, which began a few frames after it was switched on; off at the end until a recharge.
         Host.Run(0.8f);
         Assert.Equal(0.5f, agent.ForceFieldScale, 1);
         Host.Run(0.25f);
         Assert.False(shield.GetComponent<Collider>().enabled);
         Assert.False(shield.GetComponent<MeshRenderer>().enabled);
+        Host.Run(1f);
+        Assert.False(shield.GetComponent<Collider>().enabled);
+        field.RechargeForceField();
+        Host.Frame();
+        Assert.True(shield.GetComponent<Collider>().enabled);
     }
 
     [Fact]
