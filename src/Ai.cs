@@ -438,7 +438,8 @@ public class Ai : MonoBehaviour {
             }
             // Re-read from the network agent so the next comparison uses the replicated value
             // rather than the local request.
-            activeVeaponNum = networkAgent.ActiveVeaponNum;
+            if (networkAgent != null)
+                activeVeaponNum = networkAgent.ActiveVeaponNum;
         }
         else
         {
@@ -448,7 +449,8 @@ public class Ai : MonoBehaviour {
                 WeaponChange(weaponManager.primaryWeaponNum);
             }
 
-            activeVeaponNum = networkAgent.ActiveVeaponNum;
+            if (networkAgent != null)
+                activeVeaponNum = networkAgent.ActiveVeaponNum;
         }
     }
 

@@ -54,8 +54,8 @@ public class RailgunBullet : MonoBehaviour
     }
 
     /// <summary>
-    /// Hits are processed one per frame, at most maxHitCount-1 of them; stats are kept from the
-    /// previous hit if the current lookup fails.
+    /// Hits are processed one per frame, at most maxHitCount-1 of them; a hit whose lookup fails
+    /// damages no one.
     /// </summary>
     IEnumerator hit()
     {
@@ -79,6 +79,7 @@ public class RailgunBullet : MonoBehaviour
 
         while (i<=hits.Length-1){
             if (i==(maxHitCount-1)){break;}
+            characterStats = null;
             try {
                 rcHit =hits[i];
                 Quaternion rotation = Quaternion.LookRotation(rcHit.normal);
