@@ -179,18 +179,10 @@ public class MatchTests
     public void EnemyBaseSendsWavesWithinItsPowerRaisesItsTierAsItsHealthFallsAndRegenerates()
     {
         Play();
-        Add<Slider>(new GameObject("EnemyBaseHealthSlider"), "Slider").transform.parent.gameObject.AddComponent<HealthSlider>();
-        GameObject baseGo = new GameObject("EnemyBase");
-        baseGo.SetActive(false);
-        baseGo.AddComponent<SphereCollider>().radius = 3f;
-        CharacterStats stats = baseGo.AddComponent<CharacterStats>();
-        stats.maxHealth = 1000f;
+        BaseSpawner spawning = EnemyBase();
+        GameObject baseGo = spawning.gameObject;
+        CharacterStats stats = baseGo.GetComponent<CharacterStats>();
         stats.power = 3;
-        NetworkAgent agent = baseGo.AddComponent<NetworkAgent>();
-        agent.playerId = agent.teamId = 777;
-        baseGo.AddComponent<ComponentFinder>().battlePlatform = baseGo.transform;
-        BaseSpawner spawning = baseGo.AddComponent<BaseSpawner>();
-        spawning.respawnPositions = new[] { Child(baseGo, "Gate", new Vector3(0f, 0f, 30f)).transform };
         spawning.startReinforcementsCooldownTime = 10f;
         spawning.regenerate = true;
         GameObject[] tiers = Enumerable.Range(1, 5).Select(t => Character("Tier" + t, 0, 20f, 4)).ToArray();
@@ -219,6 +211,20 @@ public class MatchTests
     public void RandomWavesCountEachPickedActorsOwnPower()
     {
         Play();
+        BaseSpawner spawning = EnemyBase();
+        spawning.cooldownTime = 0.1f;
+        spawning.randomActorType = true;
+        spawning.actorPrefabsTier2 = new[] { Character("Heavy", 0, 20f, 15), Character("Light", 0, 20f, 1) };
+        spawning.gameObject.SetActive(true);
+
+        // Level 3's power of 14 never fits a unit of power 15, whatever was picked before it.
+        Host.Run(5f, 0.05f);
+        Assert.Equal(0, Count("Heavy(Clone)"));
+    }
+
+    // An enemy base of 1000 health on team 777 with its gate 30 units ahead, not yet started.
+    BaseSpawner EnemyBase()
+    {
         Add<Slider>(new GameObject("EnemyBaseHealthSlider"), "Slider").transform.parent.gameObject.AddComponent<HealthSlider>();
         GameObject baseGo = new GameObject("EnemyBase");
         baseGo.SetActive(false);
@@ -229,14 +235,7 @@ public class MatchTests
         baseGo.AddComponent<ComponentFinder>().battlePlatform = baseGo.transform;
         BaseSpawner spawning = baseGo.AddComponent<BaseSpawner>();
         spawning.respawnPositions = new[] { Child(baseGo, "Gate", new Vector3(0f, 0f, 30f)).transform };
-        spawning.cooldownTime = 0.1f;
-        spawning.randomActorType = true;
-        spawning.actorPrefabsTier2 = new[] { Character("Heavy", 0, 20f, 15), Character("Light", 0, 20f, 1) };
-        baseGo.SetActive(true);
-
-        // Level 3's power of 14 never fits a unit of power 15, whatever was picked before it.
-        Host.Run(5f, 0.05f);
-        Assert.Equal(0, Count("Heavy(Clone)"));
+        return spawning;
     }
 
     [Fact]
