@@ -639,8 +639,8 @@ public class Ai : MonoBehaviour {
 
     IEnumerator HackCor(ulong hackerId, float hackDuration)
     {
-        // Moves the drone into the hacker's team. At the end the team is set to the fixed value
-        // 1000, not the value it had before the hack.
+        // Moves the drone into the hacker's team. At the end the override is cleared (1000 means
+        // none), so the drone is back on its own team.
         networkAgent.TeamIdAi = hackerId;
         bool isProtectorTemp = protector;
         if (isProtectorTemp)
