@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MatchSetup;
 
-// Jobs 3 to 7: the menu scene's crystals bar, rank, notices, experience shop and daily bonus panel,
+// The menu scene's crystals bar, rank, notices, experience shop and daily bonus panel,
 // and the armory's loadout toggles, price labels and camera.
 public class EconomyTests
 {

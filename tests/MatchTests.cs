@@ -9,7 +9,7 @@ using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static MatchSetup;
 
-// Jobs 9, 10, 11, 14, 15 and 16: the level "level3" as its scene holds it: the spawner with the tank
+// The level "level3" as its scene holds it: the spawner with the tank
 // and a PVE director (one respawn), the spawn point, the camera, the HUD screens under the
 // GameManager, the crystals and rank; each test adds its enemies, bases and drones.
 public class MatchTests
@@ -139,7 +139,7 @@ public class MatchTests
         return prefab;
     }
 
-    // ---- Job 9: level select and match start ----
+    // ---- level select and match start ----
 
     [Fact]
     public void LevelButtonStartsTheLevelWithItsDirectorThePlayerAtTheSpawnPointAndTheHud()
@@ -173,7 +173,7 @@ public class MatchTests
         Assert.True(hud.ScreenActivated);
     }
 
-    // ---- Job 10: enemy waves ----
+    // ---- enemy waves ----
 
     [Fact]
     public void EnemyBaseSendsWavesWithinItsPowerRaisesItsTierAsItsHealthFallsAndRegenerates()
@@ -285,7 +285,7 @@ public class MatchTests
         Assert.Equal(4, GameDataContainer.GetSceneStats(12).StartEnemyTier);
     }
 
-    // ---- Job 11: AI ----
+    // ---- AI ----
 
     [Fact]
     public void DroneAimsAtTheNearestEnemyAndFires()
@@ -511,7 +511,7 @@ public class MatchTests
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Shell"));
     }
 
-    // ---- Job 14: damage, death and pickups ----
+    // ---- damage, death and pickups ----
 
     [Fact]
     public void KillLeavesTheWreckAndDropsABonusWhosePickupHealsThePlayer()
@@ -673,7 +673,7 @@ public class MatchTests
         Assert.Equal(1, CrystalsManager.GetCrystalsCount());
     }
 
-    // ---- Job 15: match end and pause ----
+    // ---- match end and pause ----
 
     [Fact]
     public void PlayerDeathShowsTheRespawnsLeftThenGameOverWithTheRewardAndTheRestartLoadsTheLevelAgain()
@@ -745,7 +745,7 @@ public class MatchTests
         Networking.Disconnect();
     }
 
-    // ---- Job 16: camera and touch controls ----
+    // ---- camera and touch controls ----
 
     [Fact]
     public void CameraFollowsTheTankThatTheJoystickDrivesAndItsTracksWalkAndDustFollowItsSpeed()

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MatchSetup;
 
-// Jobs 1, 2, 8, 19, 20, 21: the "menu" scene as it is built for the start: a canvas with
+// The "menu" scene as it is built for the start: a canvas with
 // MenuManager, its screens and panels, the crystals bar, the ad manager and the main camera.
 public class MenuTests
 {
@@ -166,7 +166,7 @@ public class MenuTests
         return printed.ToString();
     }
 
-    // Job 1
+    // Menu start
     [Fact]
     public void MenuStartsOnMainScreenWithSavedCrystalsAndStartContent()
     {
@@ -209,7 +209,7 @@ public class MenuTests
         Assert.False(menu.updateDialogPanel.ScreenActivated);
     }
 
-    // Job 2
+    // Menu navigation and back
     [Fact]
     public void ModeButtonChangesScreenAndGameModeWithClick()
     {
@@ -258,7 +258,7 @@ public class MenuTests
         Assert.False(menu.exitDialogPanel.ScreenActivated);
     }
 
-    // Job 8
+    // Settings
     [Fact]
     public void SoundToggleIsSavedAndObeyed()
     {
@@ -353,7 +353,7 @@ public class MenuTests
         Assert.False(pages.tutorialPages[1].activeSelf);
     }
 
-    // Job 19
+    // Google Play Games
     [Fact]
     public void LeaderboardAsksForSignInThenOpens()
     {
@@ -406,7 +406,7 @@ public class MenuTests
         Assert.NotEqual(Vector2.zero, settingsScreen.gpSignedInPanel.GetComponent<RectTransform>().anchoredPosition);
     }
 
-    // Job 20
+    // Rewarded ads
     [Fact]
     public void FinishedVideoGivesOneCrystal()
     {
@@ -431,7 +431,7 @@ public class MenuTests
         Assert.Equal(1, CrystalsManager.GetCrystalsCount());
     }
 
-    // Job 21
+    // Share, rate, more games
     [Fact]
     public void ShareRateAndMoreGamesOpenTheirPages()
     {

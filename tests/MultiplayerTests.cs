@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MatchSetup;
 
-// Job 17: games hosted (or joined) over the in-process Forge stand-in; remote players and their RPCs
+// Games hosted (or joined) over the in-process Forge stand-in; remote players and their RPCs
 // are the test's part (Networking.PlayerJoined / PlayerLeft / RemoteRPC).
 public class MultiplayerTests
 {

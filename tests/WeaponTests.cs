@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
-// Jobs 12 (weapons), 13 (specials and fields) and 18 (looks). Units stand on layer 11 with a
+// Weapons, specials and fields, and looks. Units stand on layer 11 with a
 // sphere collider, as the bullets' masks expect; team 0 is the shooter's, team 1 the enemy.
 public class WeaponTests
 {
@@ -66,7 +66,7 @@ public class WeaponTests
         return shooter;
     }
 
-    // ---- Job 12: weapons ----
+    // ---- weapons ----
 
     // The player spawned by the match: a rifle (primary), shrapnel (energy) and a laser (explosive
     // slot), the drone of button 1 and the ability of button 2, a burst of its own laser.
@@ -765,7 +765,7 @@ public class WeaponTests
         Assert.Equal("", logged.ToString());
     }
 
-    // ---- Job 13: specials and fields ----
+    // ---- specials and fields ----
 
     [Fact]
     public void MeleeSpecialWithoutAWeaponIdSwingsTheFirstWeapon()
@@ -1263,7 +1263,7 @@ public class WeaponTests
         Assert.Equal(ShadowCastingMode.On, body.shadowCastingMode);
     }
 
-    // ---- Job 18: looks ----
+    // ---- looks ----
 
     [Fact]
     public void ColourSetPaintsMeshesAndLaserSights()
