@@ -43,7 +43,7 @@ public class Ai : MonoBehaviour {
 
     private bool startRotationInitialized;
 
-    private DroneFormationHelper dph;
+    private DroneFormationHelper droneFormationHelper;
     private SearchableCharacter searchableCharacter;
     //for healers
     private List<SearchableCharacter> searchableCharacters = new List<SearchableCharacter>();
@@ -55,7 +55,7 @@ public class Ai : MonoBehaviour {
     Vector3 targetSpeed;
     Vector3 targetPositionCorrected;
     Vector3 targetPositionCorrectedWalk;
-    ComponentFinder cf;
+    ComponentFinder componentFinder;
     int findNewTagretIterations;
     int maxFindNewTargetIterations;
     float myMaxSpeed;
@@ -76,7 +76,7 @@ public class Ai : MonoBehaviour {
     bool canSeeTarget, calculateDirection;
     float shellSpeed;
     Quaternion rotationToTarget, lookControlTwinstickStartRot;
-    Vector3 directionToTarget, rayDirection, randomPos, dir, tp;
+    Vector3 directionToTarget, rayDirection, randomPos, dir, destination;
     Transform myTransform, weaponPlatform, battlePlatform, targetBattlePlatform, eyePoint;
     Transform target, protectableObjectTransform;
     Quaternion startRotation;
@@ -259,7 +259,7 @@ public class Ai : MonoBehaviour {
 
     public bool CalculateDirection { get { return calculateDirection; } }
 
-    private void GetFuturePosition()
+    private void UpdateFuturePositions()
     {
         //calculate linearMovingSpeed
         linearMovingSpeed = (myTransform.position - myOneFrameAgoPosition).magnitude / Time.deltaTime;
@@ -333,7 +333,7 @@ public class Ai : MonoBehaviour {
             else
             {
                 //but I control the rotations, so those lines doesnt execute if local player is me
-                GetFuturePosition(); //not only target, but mine as well
+                UpdateFuturePositions(); //not only target, but mine as well
                 if (targetTransform == null || !targetTransform.gameObject.activeSelf)
                 {
                     calculateDirection = false;
@@ -472,12 +472,12 @@ public class Ai : MonoBehaviour {
                 randomPos = myTransform.forward * 20;
                 randomRot = UnityEngine.Random.Range(0f, 360f);
                 randomPos = myTransform.position + Quaternion.Euler(0, randomRot, 0) * randomPos; //globalRotation
-                tp = randomPos;
+                destination = randomPos;
             }
             else
             {
                 //if we have enemy, set target position to compensate his movement. The further away he is, the more we try to compensate
-                tp = targetPositionCorrectedWalk;
+                destination = targetPositionCorrectedWalk;
 
                 if (alwaysMove)
                 {
@@ -487,7 +487,7 @@ public class Ai : MonoBehaviour {
                     // 50 to 90% of shootRadius from the target.
                     randomRot = 30 * (UnityEngine.Random.Range(0, 2) * 2 - 1);
                     randomPos = Quaternion.Euler(0, randomRot, 0) * randomPos; //globalRotation
-                    tp += randomPos;
+                    destination += randomPos;
                 }
                 else
                 {
@@ -508,7 +508,7 @@ public class Ai : MonoBehaviour {
                             // so the drone circles inside 20 units instead of ramming.
                             randomRot = 135 * (UnityEngine.Random.Range(0, 2) * 2 - 1);
                             randomPos = Quaternion.Euler(0, randomRot, 0) * randomPos; //globalRotation
-                            tp += randomPos / 2;
+                            destination += randomPos / 2;
                         }
                     }
                 }
@@ -516,15 +516,15 @@ public class Ai : MonoBehaviour {
         }
         else
         {
-            tp = protectableObjectTransform.position;
+            destination = protectableObjectTransform.position;
         }
         // Guards against NaN from the lead math. SetDestination must not receive invalid
         // positions.
-        if (float.IsNaN(tp.x))
+        if (float.IsNaN(destination.x))
         {
             return;
         }
-        navMeshAgent.SetDestination(tp);
+        navMeshAgent.SetDestination(destination);
     }
 
     Transform findNewTarget()
@@ -690,8 +690,8 @@ public class Ai : MonoBehaviour {
                 // falls back to following the owner directly.
                 try
                 {
-                    dph = searchableCharacter.GetComponent<ComponentFinder>().DroneFormationHelper();
-                    target = dph.getFormationPosition(myTransform, healer);
+                    droneFormationHelper = searchableCharacter.GetComponent<ComponentFinder>().DroneFormationHelper();
+                    target = droneFormationHelper.getFormationPosition(myTransform, healer);
 
                     //if we didnt find the target do not protect, go towards the player
                     if (target == null)
@@ -850,10 +850,10 @@ public class Ai : MonoBehaviour {
         rotationSpeedFar = rotationSpeed;
         rotationSpeedClose = rotationSpeed * 2;
         rotationSpeedCorrect = rotationSpeedFar;
-        cf = GetComponent<ComponentFinder>();
-        weaponPlatform = cf.WeaponPlatform();
-        battlePlatform = cf.BattlePlatform();
-        eyePoint = cf.EyePoint();
+        componentFinder = GetComponent<ComponentFinder>();
+        weaponPlatform = componentFinder.WeaponPlatform();
+        battlePlatform = componentFinder.BattlePlatform();
+        eyePoint = componentFinder.EyePoint();
         weaponManager = GetComponent<WeaponManager>();
         startRotation = weaponPlatform.transform.localRotation;
         targetTransform = null;
@@ -871,11 +871,11 @@ public class Ai : MonoBehaviour {
         //drone formation
         maxFindNewTargetIterations = shootRadius > 5 ? 3 : 1;
 
-        lookControl = cf.LookControlHorizontal;
+        lookControl = componentFinder.LookControlHorizontal;
         if (lookControl != null)
         {
             haveLookControl = true;
-            lookControlTwinstick = cf.cameraPosTwinStick.parent;
+            lookControlTwinstick = componentFinder.cameraPosTwinStick.parent;
         }
 
     }
