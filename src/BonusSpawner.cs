@@ -16,8 +16,7 @@ public class BonusSpawner : MonoBehaviour
 
 	void OnEnable ()
 	{
-		Vector3 newPos = new Vector3 (transform.position.x, transform.position.y + 1f, transform.position.z);
-		transform.position = newPos;
+		transform.position = new Vector3 (transform.position.x, transform.position.y + 1f, transform.position.z);
 	}
 
     /// <summary>
