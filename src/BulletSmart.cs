@@ -30,7 +30,7 @@ public class BulletSmart : BulletSlow
     /// </summary>
     int hittableLayerMask = 22528;
 
-    List<SearchableCharacter> scTemp = new List<SearchableCharacter>();
+    List<SearchableCharacter> visibleCharacters = new List<SearchableCharacter>();
 
     Collider[] colliders;
     int maxHits, hits;
@@ -150,7 +150,7 @@ public class BulletSmart : BulletSlow
         targetDistance = shootDistance;
         target = null;
 
-        scTemp.Clear();
+        visibleCharacters.Clear();
 
         foreach (SearchableCharacter sc in CharacterStats.searhableCharacters)
         {
@@ -177,16 +177,16 @@ public class BulletSmart : BulletSlow
 
             if (CanSeeTarget(sc.scTransform))
             {
-                scTemp.Add(sc);
+                visibleCharacters.Add(sc);
             }
         }
 
-        if (scTemp.Count == 0)
+        if (visibleCharacters.Count == 0)
         {
             return null;
         }
 
-        foreach (SearchableCharacter sc in scTemp)
+        foreach (SearchableCharacter sc in visibleCharacters)
         {
             distance = Vector3.Distance(sc.scTransform.position, myTransform.position);
             if (distance < targetDistance)
