@@ -9,7 +9,7 @@ public class LaserBeam : MonoBehaviour
     public float hetEverySeconds=0.2f;
 
     RaycastHit rcHit;
-    LineRenderer lr;
+    LineRenderer lineRenderer;
     GameObject hitEffect;
     bool hitCooldown = false;
 
@@ -22,7 +22,7 @@ public class LaserBeam : MonoBehaviour
     void OnEnable ()
     {
         StopAllCoroutines ();
-        lr = GetComponent<LineRenderer>();
+        lineRenderer = GetComponent<LineRenderer>();
         hitCooldown = false;
         StartCoroutine(wait());
     }
@@ -44,10 +44,9 @@ public class LaserBeam : MonoBehaviour
             // hit.
             if (Physics.Raycast(transform.position, transform.forward, out rcHit))
             {
-                lr.SetPosition(1, new Vector3(0, 0, rcHit.distance));
+                lineRenderer.SetPosition(1, new Vector3(0, 0, rcHit.distance));
                 if (!hitCooldown) {
-                    Quaternion rotation = Quaternion.LookRotation(rcHit.normal);
-                    hitEffect.Spawn(rcHit.point, rotation);
+                    hitEffect.Spawn(rcHit.point, Quaternion.LookRotation(rcHit.normal));
                     CharacterStats characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
                     if (characterStats != null && rcHit.collider.transform.tag != "ForceField") {
                         characterStats.TakeDamage(damage, rcHit.point, Bullet.BulletType.Laser, 777);
@@ -61,7 +60,7 @@ public class LaserBeam : MonoBehaviour
                     StartCoroutine(hitCooldownCour());
                 }
             }else{
-                lr.SetPosition(1, new Vector3(0, 0, maxHitDistance));
+                lineRenderer.SetPosition(1, new Vector3(0, 0, maxHitDistance));
             }
             lifetime += Time.deltaTime;
             yield return 0;
