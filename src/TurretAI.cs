@@ -113,9 +113,9 @@ public class TurretAI : MonoBehaviour {
 			// At 90° off with rotationSpeed 180, time is 0.5 s, so a 0.02 s frame slerps 4% of the
 			// way; the step is capped at 1 when nearly aligned.
 			float time = angel / rotationSpeed;
-			float tmpRotationSpeed = Mathf.Min(1,Time.deltaTime/time);
+			float rotationStep = Mathf.Min(1,Time.deltaTime/time);
 			
-			transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, tmpRotationSpeed);
+			transform.rotation = Quaternion.Slerp(transform.rotation, lookRotation, rotationStep);
 
 			if (Mathf.Abs(angel)<angelToShoot) {
 				startFire (true);
@@ -132,7 +132,7 @@ public class TurretAI : MonoBehaviour {
 
 	}
 
-	private IEnumerator setTargetPosCour(Vector3 tp){
+	private IEnumerator setTargetPosCour(Vector3 destination){
 		if (!setTargetPosCoolDown) {
 			setTargetPosCoolDown = true;
 
@@ -156,7 +156,7 @@ public class TurretAI : MonoBehaviour {
 				navMeshAgent.enabled = true ; 
 			}
 
-			navMeshAgent.SetDestination (tp);
+			navMeshAgent.SetDestination (destination);
 			setTargetPosCoolDown = false;
 		}
 	}
@@ -278,8 +278,7 @@ public class TurretAI : MonoBehaviour {
 
 				t.gameObject.SetActive (true);
 
-				Shooter shooter = t.gameObject.GetComponent<Shooter>();
-				shooters.Add(shooter);
+				shooters.Add(t.gameObject.GetComponent<Shooter>());
 			}
 		}
 	}
