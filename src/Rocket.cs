@@ -89,38 +89,38 @@ public class Rocket : MonoBehaviour {
 
 		// Instance IDs of roots already handled, so a character with several colliders takes
 		// damage only once.
-		List<int> HMsIDs = new List<int>();
+		List<int> handledRootIds = new List<int>();
 
 		foreach (Collider closeCollider in hitColliders) {
-			int TransIDollider;
+			int rootId;
 
-			TransIDollider=0;
+			rootId=0;
 			bool wasIn = false;
 
 			try {
-				TransIDollider = closeCollider.transform.root.GetInstanceID();
+				rootId = closeCollider.transform.root.GetInstanceID();
 			} catch {
 				// ничего
-				TransIDollider = 0;
+				rootId = 0;
 			}
 				
-			if (closeCollider!=null && HMsIDs.Contains(TransIDollider)) {
+			if (closeCollider!=null && handledRootIds.Contains(rootId)) {
 				// повторные не нужны
 				wasIn = true;
 			}
 
 			if (closeCollider!=null && wasIn==false) {
-				HMsIDs.Add(TransIDollider);
+				handledRootIds.Add(rootId);
 
 				// Calculate distance from the projectile to the explosion position
 				var distance = Vector3.Distance(closeCollider.transform.root.position, transform.position);
 
 				// Normalize damage - the closer the collider is - the more damage is dealt
-				var adjustedDamage = Mathf.Max (0f, (1f - (distance/explosionRadius)));
+				var damageFactor = Mathf.Max (0f, (1f - (distance/explosionRadius)));
 
 				// Damage falls off linearly: with radius 10, a root 4 away gets 0.6 of damage, one
 				// at 10 or beyond gets 0.
-				Vector3 pointHit = closeCollider.transform.root.position;
+				Vector3 rootPosition = closeCollider.transform.root.position;
 				Vector3 relativePos = closeCollider.transform.position-transform.position;
 
 				// обработка вывода урона
@@ -129,18 +129,18 @@ public class Rocket : MonoBehaviour {
 				// this collider's root, so anything in between on layers 0, 8 or 9 shields it.
 				if (Physics.Raycast (transform.position, relativePos, out hit, Mathf.Infinity, layerMask)) {
 					// попадание
-					if (hit.transform.root.position==pointHit) {
-						CharacterStats stats2 = closeCollider.transform.root.GetComponent<CharacterStats>();
-						if (stats2 != null)
+					if (hit.transform.root.position==rootPosition) {
+						CharacterStats stats = closeCollider.transform.root.GetComponent<CharacterStats>();
+						if (stats != null)
 						{
-							stats2.TakeDamage (damage * adjustedDamage, hit.point, Bullet.BulletType.Explosive, 777);
+							stats.TakeDamage (damage * damageFactor, hit.point, Bullet.BulletType.Explosive, 777);
 						}
 					}
 				}
 			}
 		}
 
-		HMsIDs.Clear ();
+		handledRootIds.Clear ();
 
 		ObjectPoolExtensions.Recycle (gameObject);
 	}
