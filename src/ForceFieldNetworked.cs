@@ -20,7 +20,7 @@ public class ForceFieldNetworked : ForceField
 	private Collider col;
 	private Transform myTransform;
 
-	private float hp;
+	private float halfDamage;
 	private float timeBeforeCollapse = 0.5f;
 	private float collapseCoef;
 	private float lifetime;
@@ -189,8 +189,8 @@ public class ForceFieldNetworked : ForceField
 		{
 			// Example: damage 120 with startHp 300 and startSize 1 removes 60 / 360 ≈ 0.17 of
 			// scale. Each hit also delays regrowth by 3 seconds, capped at timeUntillRegen.
-			hp = damage * 0.5f;
-			forceFieldScale = forceFieldScale - startSize * (hp / (startHp * 1.2f));
+			halfDamage = damage * 0.5f;
+			forceFieldScale = forceFieldScale - startSize * (halfDamage / (startHp * 1.2f));
 			forceFieldScale = (forceFieldScale < 0f) ? 0f : forceFieldScale;
 
 			timeFromLastHit += 3f;
