@@ -296,7 +296,7 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 
 		}
 
-		directorToSpawn = (GameObject)Instantiate(directorToSpawn, Vector3.zero, Quaternion.identity);
+		directorToSpawn = Instantiate(directorToSpawn, Vector3.zero, Quaternion.identity);
 
 		// Clients reach this with activate false. Their director exists but is never started, so
 		// only the server or offline game drives it.
@@ -654,7 +654,7 @@ public class PlayerSpawner:SimpleNetworkedMonoBehavior {
 				};
 		
 		} else {	
-			ownerPlayer = (GameObject)Instantiate(models[activeModel], spawnPosTransform.position, spawnPosTransform.rotation);
+			ownerPlayer = Instantiate(models[activeModel], spawnPosTransform.position, spawnPosTransform.rotation);
 			Ai ai = ownerPlayer.GetComponent<Ai>();
 
 			// Offline, AI drives the model only in demo, and player input only outside demo.
