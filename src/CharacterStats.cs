@@ -294,7 +294,7 @@ public class CharacterStats : MonoBehaviour
                 // An existing slider is reused when the slider is set up again.
                 if (healthSlider == null)
                 {
-                    GameObject go = Instantiate(healthBarPrefab) as GameObject;
+                    GameObject go = Instantiate(healthBarPrefab);
                     healthSlider = go.GetComponent<HealthSlider>();
                 }
 
