@@ -283,7 +283,7 @@ public class CharacterStats : MonoBehaviour
                 int _playerRank = 0;
                 // True when the unit is on the local player's team. It drives the slider style and
                 // the ally marker.
-                bool _atkRole = myTeamId == PlayerSpawner.TeamId;
+                bool _isAlly = myTeamId == PlayerSpawner.TeamId;
 
                 if (isPlayer)
                 {
@@ -298,11 +298,11 @@ public class CharacterStats : MonoBehaviour
                     healthSlider = go.GetComponent<HealthSlider>();
                 }
 
-                healthSlider.Initialize(transform, _playerName, _atkRole, healthBarOffset, _playerRank);
+                healthSlider.Initialize(transform, _playerName, _isAlly, healthBarOffset, _playerRank);
 
                 if (allyAttributeGo != null)
                 {
-                    allyAttributeGo.SetActive(_atkRole);
+                    allyAttributeGo.SetActive(_isAlly);
                 }
             }
         }
@@ -321,8 +321,8 @@ public class CharacterStats : MonoBehaviour
 
         if (isPlayer && !networkAgent.LocalControl && networkAgent.PlayerId == _playerId && healthSlider != null)
         {
-            bool _atkRole = myTeamId == PlayerSpawner.TeamId;
-            healthSlider.UpdateProps(_atkRole, _rank);
+            bool _isAlly = myTeamId == PlayerSpawner.TeamId;
+            healthSlider.UpdateProps(_isAlly, _rank);
         }
     }
 
