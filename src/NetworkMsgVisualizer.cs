@@ -93,7 +93,7 @@ public class NetworkMsgVisualizer : MonoBehaviour {
             killerType = SenderType.Neutral;
         }
 
-        msgRow = (GameObject)Instantiate(killRowPrefab);
+        msgRow = Instantiate(killRowPrefab);
         msgRowTransform = msgRow.transform;
         msgRowTransform.SetParent(messagePanel);
         msgRowTransform.localScale = new Vector3(1f, 1f, 1f);
