@@ -101,7 +101,7 @@ public static class ObjectPool
 	{
 		bool active = prefab.activeSelf;
 		prefab.SetActive(false);
-		GameObject obj = (GameObject)Object.Instantiate(prefab);
+		GameObject obj = Object.Instantiate(prefab);
 		prefab.SetActive(active);
 		return obj;
 	}
