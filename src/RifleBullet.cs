@@ -109,12 +109,12 @@ public class RifleBullet : MonoBehaviour {
 			}
 
 			// попал в ракету - подорвал
-			HomingMissle stats1 = hit.collider.transform.root.GetComponent<HomingMissle>();
+			HomingMissle homingMissle = hit.collider.transform.root.GetComponent<HomingMissle>();
 			// A missile root takes damage on its own path, whether or not a CharacterStats was
 			// found.
-			if (stats1 != null)
+			if (homingMissle != null)
 			{
-				stats1.TakeDamage (damage, hit.point);
+				homingMissle.TakeDamage (damage, hit.point);
 
 			}
 
