@@ -13,7 +13,7 @@ public class ShooterSpecialBullet : ShooterSpecial
 
     public Animator transformationAnimator;
 
-    private TargetingSystemEffect tge;
+    private TargetingSystemEffect targetingSystemEffect;
 
     //ammo use, cooldown and button visuals handled in parent class
     //instead you need to override Shoot() method to spawn right abilities
@@ -97,12 +97,12 @@ public class ShooterSpecialBullet : ShooterSpecial
         {
             if (disableGeAfterPrewarm)
             {
-                tge = graphicsEffect.GetComponent<TargetingSystemEffect>();
-                if (tge != null)
+                targetingSystemEffect = graphicsEffect.GetComponent<TargetingSystemEffect>();
+                if (targetingSystemEffect != null)
                 {
                     // Limits the targeting effect to the charge-up phase when
                     // disableGeAfterPrewarm is set.
-                    tge.totalLifeTime = (prewarmTime);
+                    targetingSystemEffect.totalLifeTime = (prewarmTime);
                 }
             }
             graphicsEffect.SetActive(false); //to restart
