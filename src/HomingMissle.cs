@@ -129,8 +129,7 @@ public class HomingMissle : MonoBehaviour {
         }   
         if (targetDistance < 30f)
         {
-            Transform t = target.gameObject.transform;
-            return t;
+            return target.gameObject.transform;
         }
         else
         {
