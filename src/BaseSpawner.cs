@@ -36,7 +36,7 @@ public class BaseSpawner : MonoBehaviour {
 	ulong playerId = 999;
 	ulong teamId = 999;
 	GameObject spawnedObject;
-	int tierTemp;
+	int previousTier;
 	int currentActorInListNum;
 	int spawnPosCount;
 	int currentSpawnPosNum;
@@ -188,7 +188,7 @@ public class BaseSpawner : MonoBehaviour {
 		//Tank wars
 		float hpNumPerc = characterStats.currentHealth / characterStats.maxHealth;
 
-		tierTemp = currentTier;
+		previousTier = currentTier;
 		// Reloads the current tier's list, since ActorsSpawn may have swapped actorPrefabs
 		// earlier.
 		actorPrefabs = GetActorsColletion(currentTier);
@@ -226,9 +226,9 @@ public class BaseSpawner : MonoBehaviour {
 			currentPower = (startTier + 2) * 15;
 		}
 
-		if(currentTier != tierTemp)
+		if(currentTier != previousTier)
 		{
-			tierTemp = currentTier;
+			previousTier = currentTier;
 			actorPrefabs = GetActorsColletion(currentTier);
 			// A new tier resets the list position, because the old index may be out of range for
 			// the new array.
@@ -316,7 +316,7 @@ public class BaseSpawner : MonoBehaviour {
 		cooldownWait = new WaitForSeconds(cooldownTime);
 		characterStats = GetComponent<CharacterStats> ();
 
-		tierTemp = 0;
+		previousTier = 0;
 
 		if(forcedLevelNum == 0)
 		{
