@@ -160,8 +160,8 @@ public class EnemyAi : MonoBehaviour {
             float angle = Quaternion.Angle(weaponPlatform.rotation, rotationToTarget);
             // Turn time grows with angle^0.7 so large errors turn proportionally faster; t is
             // clamped to 1 to avoid overshoot.
-            float rs = Mathf.Pow(angle, 0.7f) / rotationSpeed;
-            float t = Mathf.Min(1f, Time.deltaTime / rs);
+            float turnTime = Mathf.Pow(angle, 0.7f) / rotationSpeed;
+            float t = Mathf.Min(1f, Time.deltaTime / turnTime);
             weaponPlatform.rotation = Quaternion.Slerp(weaponPlatform.rotation, rotationToTarget, t);
             if (Mathf.Abs(angle) < angelToShoot){
                 startFire(true);
@@ -178,7 +178,7 @@ public class EnemyAi : MonoBehaviour {
         }
     }
 
-    IEnumerator setTargetPosCour(Vector3 tp) {
+    IEnumerator setTargetPosCour(Vector3 targetPosition) {
         if (!setTargetPosCoolDown) {
 			setTargetPosCoolDown = true;
             float stwaitTime;
@@ -198,7 +198,7 @@ public class EnemyAi : MonoBehaviour {
                 navMeshAgent.enabled = true;
             }
             if (targetTransform != null && navMeshAgent!=null && navMeshAgent.enabled){
-                navMeshAgent.SetDestination(tp);
+                navMeshAgent.SetDestination(targetPosition);
             }
             setTargetPosCoolDown = false;
         }
