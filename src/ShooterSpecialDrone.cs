@@ -122,18 +122,18 @@ public class ShooterSpecialDrone : ShooterSpecial
 
     protected override void FindComponents()
     {
-        foreach (Transform _tra in transform.GetComponentsInChildren<Transform>(true))
+        foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
         {
 
             // The first match for each name wins. Checks are in else-if order, so one transform
             // fills only one of the two fields.
-            if (shootLight == null && _tra.name.IndexOf("ShootLight", System.StringComparison.OrdinalIgnoreCase) != -1) //in invisible drone model
+            if (shootLight == null && child.name.IndexOf("ShootLight", System.StringComparison.OrdinalIgnoreCase) != -1) //in invisible drone model
             {
-                shootLight = _tra.GetComponent<Light>();
+                shootLight = child.GetComponent<Light>();
             }
-            else if (barrelEndTransform == null && _tra.name.IndexOf("BarrelEnd", System.StringComparison.OrdinalIgnoreCase) != -1) //in first person missile
+            else if (barrelEndTransform == null && child.name.IndexOf("BarrelEnd", System.StringComparison.OrdinalIgnoreCase) != -1) //in first person missile
             {
-                barrelEndTransform = _tra;
+                barrelEndTransform = child;
             }
         }
 
