@@ -343,14 +343,14 @@ public class HealthSliderHover : HealthSlider
 
 		canvasGroup = GetComponent<CanvasGroup>();
 
-		float Hud_x = Screen.height;
+		float screenHeight = Screen.height;
 		// Offsets scale with screen height: at 1080 px, baseHealthBarOffset 1 lifts the bar 90 px,
 		// baseNameOffset 1.05 lifts the name 94.5 px.
-		healthBarOffset = new Vector3(0, (Hud_x) / 12 * baseHealthBarOffset, 0);
-		nameOffset = new Vector3(0, (Hud_x) / 12 * baseNameOffset, 0);
+		healthBarOffset = new Vector3(0, (screenHeight) / 12 * baseHealthBarOffset, 0);
+		nameOffset = new Vector3(0, (screenHeight) / 12 * baseNameOffset, 0);
 		// In third-person mode the bar sits on the projected point, so the name only keeps its
 		// small extra gap over the bar.
-		thirdPersonNameOffset = new Vector3(0, (Hud_x) / 12 * (baseNameOffset - 1), 0);
+		thirdPersonNameOffset = new Vector3(0, (screenHeight) / 12 * (baseNameOffset - 1), 0);
 
 		screenLeftBorder = -Screen.width/8.3f;
 		screenRightBorder = Screen.width*1.2f;
