@@ -150,7 +150,7 @@ public class ShooterSpecialMelee : ShooterSpecial
         if (!isHumanoid)
         {
             ownWeaponAnimator = meleeWeaponModelGo.GetComponent<Animator>();
-            if ((bool)ownWeaponAnimator)
+            if (ownWeaponAnimator)
             {
                 meleeHitType_i = Animator.StringToHash("MeleeHitType_i");
                 meleeHitTrigger_t = Animator.StringToHash("MeleeHitTrigger_t");
@@ -307,8 +307,7 @@ public class ShooterSpecialMelee : ShooterSpecial
         playerController = materialManager.GetComponent<PlayerController>();
         networkAgent = materialManager.GetComponent<NetworkAgent>();
 
-        ComponentFinder _comFind = materialManager.GetComponent<ComponentFinder>();
-        isHumanoid = _comFind.HumanAnimControl() != null;
+        isHumanoid = materialManager.GetComponent<ComponentFinder>().HumanAnimControl() != null;
 
         ownerGameManager = ObjectFinder.GetGameManager();
         if (playerController != null)
