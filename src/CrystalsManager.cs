@@ -166,7 +166,7 @@ public class CrystalsManager : MonoBehaviour
 				{
                     // Without a scene instance, the prefab is loaded from Resources and kept
                     // across scene loads.
-                    GameObject g_temp = (GameObject)Instantiate(Resources.Load<GameObject>("CrystalsManager"));
+                    GameObject g_temp = Instantiate(Resources.Load<GameObject>("CrystalsManager"));
 					_instance = g_temp.GetComponent<CrystalsManager> ();
 					g_temp.name = "(singleton) "+ typeof(CrystalsManager).ToString();
 					DontDestroyOnLoad(g_temp);
