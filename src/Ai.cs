@@ -55,7 +55,7 @@ public class Ai : MonoBehaviour {
     Vector3 targetSpeed;
     Vector3 targetPositionCorrected;
     Vector3 targetPositionCorrectedWalk;
-    ComponentFinder componentFinder;
+    ComponentFinder cf;
     int findNewTagretIterations;
     int maxFindNewTargetIterations;
     float myMaxSpeed;
@@ -850,10 +850,10 @@ public class Ai : MonoBehaviour {
         rotationSpeedFar = rotationSpeed;
         rotationSpeedClose = rotationSpeed * 2;
         rotationSpeedCorrect = rotationSpeedFar;
-        componentFinder = GetComponent<ComponentFinder>();
-        weaponPlatform = componentFinder.WeaponPlatform();
-        battlePlatform = componentFinder.BattlePlatform();
-        eyePoint = componentFinder.EyePoint();
+        cf = GetComponent<ComponentFinder>();
+        weaponPlatform = cf.WeaponPlatform();
+        battlePlatform = cf.BattlePlatform();
+        eyePoint = cf.EyePoint();
         weaponManager = GetComponent<WeaponManager>();
         startRotation = weaponPlatform.transform.localRotation;
         targetTransform = null;
@@ -871,11 +871,11 @@ public class Ai : MonoBehaviour {
         //drone formation
         maxFindNewTargetIterations = shootRadius > 5 ? 3 : 1;
 
-        lookControl = componentFinder.LookControlHorizontal;
+        lookControl = cf.LookControlHorizontal;
         if (lookControl != null)
         {
             haveLookControl = true;
-            lookControlTwinstick = componentFinder.cameraPosTwinStick.parent;
+            lookControlTwinstick = cf.cameraPosTwinStick.parent;
         }
 
     }

@@ -9,7 +9,7 @@ public class LaserBeam : MonoBehaviour
     public float hetEverySeconds=0.2f;
 
     RaycastHit rcHit;
-    LineRenderer lineRenderer;
+    LineRenderer lr;
     GameObject hitEffect;
     bool hitCooldown = false;
 
@@ -22,7 +22,7 @@ public class LaserBeam : MonoBehaviour
     void OnEnable ()
     {
         StopAllCoroutines ();
-        lineRenderer = GetComponent<LineRenderer>();
+        lr = GetComponent<LineRenderer>();
         hitCooldown = false;
         StartCoroutine(wait());
     }
@@ -44,7 +44,7 @@ public class LaserBeam : MonoBehaviour
             // hit.
             if (Physics.Raycast(transform.position, transform.forward, out rcHit))
             {
-                lineRenderer.SetPosition(1, new Vector3(0, 0, rcHit.distance));
+                lr.SetPosition(1, new Vector3(0, 0, rcHit.distance));
                 if (!hitCooldown) {
                     hitEffect.Spawn(rcHit.point, Quaternion.LookRotation(rcHit.normal));
                     CharacterStats characterStats = rcHit.collider.transform.root.GetComponent<CharacterStats>();
@@ -60,7 +60,7 @@ public class LaserBeam : MonoBehaviour
                     StartCoroutine(hitCooldownCour());
                 }
             }else{
-                lineRenderer.SetPosition(1, new Vector3(0, 0, maxHitDistance));
+                lr.SetPosition(1, new Vector3(0, 0, maxHitDistance));
             }
             lifetime += Time.deltaTime;
             yield return 0;
